@@ -1,0 +1,10 @@
+namespace RenneLin.User
+{
+    public partial class OrderDetails
+    {
+        protected global::System.Web.UI.WebControls.DropDownList Status;
+        protected global::System.Web.UI.WebControls.TextBox FromDate;
+        protected global::System.Web.UI.WebControls.TextBox ToDate;
+        protected global::System.Web.UI.HtmlControls.HtmlGenericControl RequestList;
+    }
+}

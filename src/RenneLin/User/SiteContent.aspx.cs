@@ -1,0 +1,37 @@
+using System;
+using System.Web;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+
+namespace RenneLin.User
+{
+    public partial class SiteContent : System.Web.UI.Page
+    {
+        protected override void OnInit(EventArgs e)
+        {
+            if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            {
+                Response.Redirect("/User/Dashboard");
+            }
+        }
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            try
+            {
+                if (!IsPostBack)
+                {
+                }
+            }
+            catch (Exception ex)
+            {
+                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+            }
+        }
+
+        private void ShowMessage(string type, string msg)
+        {
+            string script = "showMessage('" + type + "', '" + msg + "');";
+            ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", script, true);
+        }
+    }
+}

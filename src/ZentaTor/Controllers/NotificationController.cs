@@ -1,0 +1,52 @@
+using Newtonsoft.Json;
+using System;
+using System.Collections.Generic;
+using System.Web;
+using System.Web.Http;
+
+namespace ZentaTor.Controllers
+{
+    public class NotificationController : ApiController
+    {
+        public IHttpActionResult Put(int id)
+        {
+            try
+            {
+                var parameters = new Dictionary<string, object>
+            {
+                { "@p_Source", "SEEN" },
+                { "@P_NotificationId", id }
+            };
+                RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
+                dataAccess.ExecuteSP("pr_Notification", parameters);
+
+                return Ok(new b<string>("Notification mark as read."));
+            }
+            catch (Exception ex)
+            {
+
+                return InternalServerError(ex);
+            }
+        }
+        public IHttpActionResult Delete(int id)
+        {
+            try
+            {
+                var parameters = new Dictionary<string, object>
+            {
+                { "@p_Source","REMOVE"},
+                { "@P_NotificationId", id }
+            };
+                RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
+                dataAccess.ExecuteSP("pr_Notification", parameters);
+
+                return Ok(new b<string>("Notification deleted successfully."));
+            }
+            catch (Exception ex)
+            {
+
+                return InternalServerError(ex);
+            }
+        }
+    }
+}
