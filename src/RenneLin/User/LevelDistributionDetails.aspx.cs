@@ -12,7 +12,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (RenneLin.SNMServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }
@@ -131,7 +131,7 @@ namespace RenneLin.User
                 }
             }
 
-            SNMServices.DataAccess dataAccess = new SNMServices.DataAccess();
+            GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
             ds = dataAccess.ExecuteSP("pr_GetLevelDistributionDetails", dictionary);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -155,11 +155,11 @@ namespace RenneLin.User
                 { "@P_IsExport", 1 }
             };
 
-            SNMServices.DataAccess dataAccess = new SNMServices.DataAccess();
+            GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
             ds = dataAccess.ExecuteSP("pr_GetLevelDistributionDetails", dictionary);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                SNMServices.Export export = new SNMServices.Export();
+                GARNEZOServices.Export export = new GARNEZOServices.Export();
                 export.ToExcel(ds.Tables[0], "Leve Distribution Details");
             }
             else
@@ -234,7 +234,7 @@ namespace RenneLin.User
         {
             Dictionary<string, object> keyValues = new Dictionary<string, object> { { "@p_Option", 3 } };
             keyValues.Add("@paramvalue", 6);
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             var ds = dataAccess.ExecuteSP("pr_UsersDetails", keyValues);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -250,7 +250,7 @@ namespace RenneLin.User
         {
             Dictionary<string, object> keyValues = new Dictionary<string, object> { { "@p_Option", 3 } };
             keyValues.Add("@paramvalue", 5);
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             var ds = dataAccess.ExecuteSP("pr_UsersDetails", keyValues);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -263,7 +263,7 @@ namespace RenneLin.User
         }
         private void loadCourses()
         {
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             var ds = dataAccess.Execute($@"SELECT ProductID, ProductName FROM tbl_products where isnull(IsComboCourse,0) =1");
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {

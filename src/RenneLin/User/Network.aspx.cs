@@ -24,7 +24,7 @@ namespace RenneLin.User
 
                 if (ds != null && ds.Tables.Count > 0)
                 {
-                    string html = BuildTreeHtml(RenneLin.SNMServices.AuthenticationHelper.CurrentUser().ReferById, ds.Tables[1]);
+                    string html = BuildTreeHtml(RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().ReferById, ds.Tables[1]);
                     networkTree.InnerHtml = html;
                     DetailsLoad(ds);
                 }
@@ -54,10 +54,10 @@ namespace RenneLin.User
             {
                 Dictionary<string, object> dictionary = new Dictionary<string, object>()
                 {
-                    { "@p_UserAccountId", RenneLin.SNMServices.AuthenticationHelper.CurrentUser().UserAccountId }
+                    { "@p_UserAccountId", RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId }
                 };
 
-                SNMServices.DataAccess dataAccess = new SNMServices.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 var ds = dataAccess.ExecuteSP("pr_GetNetworkDetails", dictionary);
 
                 return ds;

@@ -12,7 +12,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (RenneLin.SNMServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+            if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }
@@ -51,12 +51,12 @@ namespace RenneLin.User
             Dictionary<string, object> Keyvalues = new Dictionary<string, object>
             {
                 { "@p_Mode", 1 },
-                { "@p_UserAccountId", RenneLin.SNMServices.AuthenticationHelper.CurrentUser().UserAccountId},
+                { "@p_UserAccountId", RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId},
                 { "@p_FromDate", FromDate.Text },
                 { "@p_ToDate", dateTime.ToString("yyyy-MM-dd")},
                 { "@p_Status", string.IsNullOrEmpty(Status.SelectedValue) ? null : Status.SelectedValue }
             };
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             ds = dataAccess.ExecuteSP("pr_GetOrderHistoryDetails", Keyvalues);
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {

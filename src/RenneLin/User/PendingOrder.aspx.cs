@@ -13,7 +13,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (RenneLin.SNMServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }
@@ -56,7 +56,7 @@ namespace RenneLin.User
                 { "@p_ToDate", dateTime.ToString("yyyy-MM-dd")},
                 { "@p_Status", string.IsNullOrEmpty(Status.SelectedValue) ? null : Status.SelectedValue }
             };
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             ds = dataAccess.ExecuteSP("pr_buyorderdetails", Keyvalues);
             if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -165,7 +165,7 @@ namespace RenneLin.User
                 { "@p_Status", string.IsNullOrEmpty(Status.SelectedValue) ? null : Status.SelectedValue }
             };
 
-            RenneLin.SNMServices.DataAccess dataAccess = new RenneLin.SNMServices.DataAccess();
+            RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
             ds = dataAccess.ExecuteSP("pr_buyorderdetails", Keyvalues);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {

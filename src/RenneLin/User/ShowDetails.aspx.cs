@@ -11,13 +11,13 @@ namespace RenneLin.User
         public string PageHeading = string.Empty;
         protected override void OnInit(EventArgs e)
         {
-            if (ElvaVo.AuthenticationHelper.CurrentUser() == null)
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser() == null)
             {
                 Response.Redirect("/User/Dashboard");
             }
             else
             {
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
                 {
                     Response.Redirect("/User/Dashboard");
                 }
@@ -46,7 +46,7 @@ namespace RenneLin.User
                         {"@p_UserAccountId", Request["id"] }
                     };
 
-                    ElvaVo.DataAccess DA = new ElvaVo.DataAccess();
+                    GARNEZOServices.DataAccess DA = new GARNEZOServices.DataAccess();
                     List1.DataSource = DA.ExecuteSP("pr_ShowDetails", items);
                     List1.DataBind();
                     List1.Visible = true;
@@ -61,7 +61,7 @@ namespace RenneLin.User
                         {"@p_UserAccountId", Request["id"] }
                     };
 
-                    ElvaVo.DataAccess DA = new ElvaVo.DataAccess();
+                    GARNEZOServices.DataAccess DA = new GARNEZOServices.DataAccess();
                     List2.DataSource = DA.ExecuteSP("pr_ShowDetails", items);
                     List2.DataBind();
                     List2.Visible = true;

@@ -9,7 +9,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }

@@ -71,7 +71,7 @@ namespace RenneLin.User
         {
             try
             {
-                ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 string sql = "select ProductID,ProductName from tbl_Products where ISNULL(IsComboCourse,0) = 1";
                 DataSet ds = dataAccess.Execute(sql);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -118,7 +118,7 @@ namespace RenneLin.User
                 {
                     items.Add("@p_SearchCriteria", " Where Email = '" + uxSerachCriteriatxt.Text.Replace("'", "''") + "'");
                 }
-                ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 DataSet ds = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
@@ -273,7 +273,7 @@ namespace RenneLin.User
                 };
 
 
-                ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 var result = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
 
                 if (status == "SOLVED")

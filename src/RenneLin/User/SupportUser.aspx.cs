@@ -25,9 +25,9 @@ namespace RenneLin.User
                 Dictionary<string, object> items = new Dictionary<string, object>
                 {
                     {"@P_MODE",3},
-                    {"@p_UserID",ElvaVo.AuthenticationHelper.CurrentUser().UserId.ToString() }
+                    {"@p_UserID",GARNEZOServices.AuthenticationHelper.CurrentUser().UserId.ToString() }
                 };
-                ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 DataSet ds = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
@@ -49,7 +49,7 @@ namespace RenneLin.User
         {
             try
             {
-                ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                 string sql = "select ProductID,ProductName from tbl_products WITH (NOLOCK) where isnull(IsComboCourse,0) = 1";
                 DataSet ds = dataAccess.Execute(sql);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -74,7 +74,7 @@ namespace RenneLin.User
                 {
                     return;
                 }
-                ElvaVo.DataAccess DA = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess DA = new GARNEZOServices.DataAccess();
                 string query = "SELECT CONCAT(FirstName, ' ', LastName) Name FROM tbl_UserAccount WHERE UserId = '" + uxUserID.Text.Replace("'", "''") + "'";
                 DataSet ds = DA.Execute(query);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -119,7 +119,7 @@ namespace RenneLin.User
                         {"@p_Courseid",uxCourse.SelectedValue},
                         {"@p_Issue",txtIssue.Text.ToString()}
                     };
-                    ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+                    GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
                     var response = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
                     ShowMessage("success", "Your ticket has been raised. Our support team will contact you shortly.");
                     ComplaitnReqestGridBind();

@@ -9,7 +9,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }
@@ -35,7 +35,7 @@ namespace RenneLin.User
             ScriptManager.RegisterStartupScript(this, this.GetType(), "alert", script, true);
         }
         private void LoadTDSDetails() {
-            ElvaVo.DataAccess DA = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess DA = new GARNEZOServices.DataAccess();
             lstTDSDetails.DataSource = DA.ExecuteSP("Pr_GetTdsDetails");
             lstTDSDetails.DataBind();
         }

@@ -14,7 +14,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-            if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
             }
@@ -61,7 +61,7 @@ namespace RenneLin.User
 
              };
 
-            ElvaVo.DataAccess dataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
             viewrequests = dataAccess.ExecuteSP("pr_GetOrderHistoryDetails", items);
 
             if (viewrequests.Tables.Count > 0 && viewrequests.Tables[0].Rows.Count > 0)

@@ -17,7 +17,7 @@ namespace RenneLin.User
         {
             if (!IsPostBack)
             {
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
                 {
                     Response.Redirect("/User/Dashboard");
                 }
@@ -30,7 +30,7 @@ namespace RenneLin.User
 
         private void loadCourses()
         {
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             DataSet ds = objDataAccess.Execute("select ProductID,ProductName+'('+Description+')' ProductName from tbl_products");
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -56,7 +56,7 @@ namespace RenneLin.User
                     { "@p_UserNameorEmail", uxSearchtxt.Value }
                 };
 
-                ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
                 DataSet ds = objDataAccess.ExecuteSP("pr_customerload", dictionary);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
@@ -83,7 +83,7 @@ namespace RenneLin.User
                     txtPincode.Text = ds.Tables[0].Rows[0]["Pincode"].ToString();
                     txtPincodelbl.InnerText = ds.Tables[0].Rows[0]["Pincode"].ToString();
 
-                    string pass = ElvaVo.PasswordHelper.decrypt(ds.Tables[0].Rows[0]["Password"].ToString().ToString());
+                    string pass = GARNEZOServices.PasswordHelper.decrypt(ds.Tables[0].Rows[0]["Password"].ToString().ToString());
                     txtPassword.Text = pass;
                     txtPasswordlbl.InnerText = pass;
 
@@ -103,7 +103,7 @@ namespace RenneLin.User
         {
             try
             {
-                ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
                 string Qry = "SELECT StateId, Name FROM tbl_State WHERE IsActive = 1";
                 DataSet ds = objDataAccess.Execute(Qry);
                 if (ds != null && ds.Tables.Count > 0)
@@ -128,7 +128,7 @@ namespace RenneLin.User
             {
                 if (uxstate.SelectedValue != "")
                 {
-                    ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                    GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
                     string Qry = "SELECT CityId, Name FROM tbl_City WHERE StateId = " + int.Parse(uxstate.SelectedValue);
                     DataSet ds = objDataAccess.Execute(Qry);
                     if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -188,12 +188,12 @@ namespace RenneLin.User
                         { "@p_CityId", uxCity.SelectedValue },
                         { "@p_Pincode", txtPincode.Text },
                         { "@p_UserId", uxuseraccountidhidden.Value },
-                        { "@p_Password", ElvaVo.PasswordHelper.encrypt(txtPassword.Text).ToString() },
+                        { "@p_Password", GARNEZOServices.PasswordHelper.encrypt(txtPassword.Text).ToString() },
                         { "@p_RefUserId", txtRefBy.Text },
-                        { "@p_Updateby", ElvaVo.AuthenticationHelper.CurrentUser().UserAccountId.ToString() }
+                        { "@p_Updateby", GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId.ToString() }
                     };
 
-                    ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                    GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
 
                     if (uxUserAdd.Checked)
                     {
@@ -292,7 +292,7 @@ namespace RenneLin.User
             try
             {
                 string Qry = "";
-                ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
                 Qry = "SELECT CONCAT(FirstName, ' ', LastName) Name,UserId FROM tbl_UserAccount WHERE UserId = '" + txtRefBy.Text.Replace("'", "''") + "'";
                 DataSet ds = objDataAccess.Execute(Qry);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)

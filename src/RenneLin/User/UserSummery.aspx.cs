@@ -16,7 +16,7 @@ namespace RenneLin.User
             {
                 if (!IsPostBack)
                 {
-                    if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                    if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                     {
                         LoadUserSummeryForAdmin();
                         Filter.Visible = true;
@@ -47,11 +47,11 @@ namespace RenneLin.User
 
         private void LoadUserSummeryForUser()
         {
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             Dictionary<string, object> dictionary = new Dictionary<string, object>
                 {
                     { "@p_Option", 1 },
-                    { "@p_UserAccountId", ElvaVo.AuthenticationHelper.CurrentUser().UserAccountId },
+                    { "@p_UserAccountId", GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId },
                 };
             DataSet ds = objDataAccess.ExecuteSP("pr_UserSummery", dictionary);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
@@ -63,11 +63,11 @@ namespace RenneLin.User
 
         private void LoadUserSummeryForAdmin()
         {
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             Dictionary<string, object> dictionary = new Dictionary<string, object>
                 {
                     { "@p_Option", 1 },
-                    { "@p_UserAccountId", ElvaVo.AuthenticationHelper.CurrentUser().UserAccountId },
+                    { "@p_UserAccountId", GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId },
                     { "@p_FromDate", string.IsNullOrEmpty(FromDate.Text) ? null : FromDate.Text },
                     { "@p_ToDate", string.IsNullOrEmpty(ToDate.Text) ? null : ToDate.Text },
                     { "@p_Status", string.IsNullOrEmpty(Status.SelectedValue) ? null : Status.SelectedValue }
@@ -110,14 +110,14 @@ namespace RenneLin.User
         {
             try
             {
-                ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+                GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
                 Dictionary<string, object> dictionary = new Dictionary<string, object>
                 {
                     { "@p_Option", 1 },
-                    { "@p_UserAccountId", ElvaVo.AuthenticationHelper.CurrentUser().UserAccountId }
+                    { "@p_UserAccountId", GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId }
                 };
 
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     dictionary.Add("@p_FromDate", string.IsNullOrEmpty(FromDate.Text) ? null : FromDate.Text);
                     dictionary.Add("@p_ToDate", string.IsNullOrEmpty(ToDate.Text) ? null : ToDate.Text);
@@ -155,7 +155,7 @@ namespace RenneLin.User
                 DataSet ds = objDataAccess.ExecuteSP("pr_UserSummery", dictionary);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    ElvaVo.Export objExport = new ElvaVo.Export();
+                    GARNEZOServices.Export objExport = new GARNEZOServices.Export();
                     objExport.ToExcel(ds.Tables[0], "Account Activation Request");
                 }
                 else
@@ -181,7 +181,7 @@ namespace RenneLin.User
                 if (string.IsNullOrEmpty(uxcriteria.SelectedValue))
                 {
                     ViewCriteria.ActiveViewIndex = -1;
-                    if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                    if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                     {
                         LoadUserSummeryForAdmin();
                     }
@@ -232,7 +232,7 @@ namespace RenneLin.User
         {
             try
             {
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -252,7 +252,7 @@ namespace RenneLin.User
             try
             {
                 uxSerachCriteria.Text = string.Empty;
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -272,7 +272,7 @@ namespace RenneLin.User
             try
             {
 
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -292,7 +292,7 @@ namespace RenneLin.User
             try
             {
 
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -312,7 +312,7 @@ namespace RenneLin.User
             try
             {
 
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -335,7 +335,7 @@ namespace RenneLin.User
                         { "@p_Option", 3 }
                     };
             dictionary.Add("@paramvalue", 6);
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             DataSet ds = objDataAccess.ExecuteSP("pr_UsersDetails", dictionary);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -354,7 +354,7 @@ namespace RenneLin.User
                         { "@p_Option", 3 }
                     };
             dictionary.Add("@paramvalue", 5);
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             DataSet ds = objDataAccess.ExecuteSP("pr_UsersDetails", dictionary);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -368,7 +368,7 @@ namespace RenneLin.User
 
         private void loadCourses()
         {
-            ElvaVo.DataAccess objDataAccess = new ElvaVo.DataAccess();
+            GARNEZOServices.DataAccess objDataAccess = new GARNEZOServices.DataAccess();
             DataSet ds = objDataAccess.Execute("SELECT CourseId, Course FROM tbl_Courses");
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
@@ -386,7 +386,7 @@ namespace RenneLin.User
             try
             {
 
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -405,7 +405,7 @@ namespace RenneLin.User
         {
             try
             {
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }
@@ -424,7 +424,7 @@ namespace RenneLin.User
         {
             try
             {
-                if (ElvaVo.AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
                 {
                     LoadUserSummeryForAdmin();
                 }

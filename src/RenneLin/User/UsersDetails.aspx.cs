@@ -1,6 +1,6 @@
 using iTextSharp.text;
 using iTextSharp.text.pdf;
-using RenneLin.ElvaVo;
+using RenneLin.GARNEZOServices;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -8,6 +8,7 @@ using System.Text;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
+using ListItem = System.Web.UI.WebControls.ListItem;
 
 namespace RenneLin.User
 {

@@ -1,4 +1,4 @@
-using RenneLin.ElvaVo;
+using RenneLin.GARNEZOServices;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -143,7 +143,7 @@ namespace ZentaTor.Controllers
 
             // Title
             Paragraph title = new Paragraph();
-            title.Add("Sunrise Learning Invoice Details");
+            title.Add(new Chunk("Sunrise Learning Invoice Details"));
             title.Alignment = Element.ALIGN_CENTER;
             doc.Add(title);
             doc.Add(new Paragraph(" "));

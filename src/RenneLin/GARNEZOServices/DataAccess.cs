@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace RenneLin.GARNEZOServices
+{
+    public class DataAccess
+    {
+        private readonly string connectionString = ConfigurationManager.ConnectionStrings["ConString"].ConnectionString;
+
+        public DataSet ExecuteSP(string procName)
+        {
+            return ExecuteSP(procName, new Dictionary<string, object>());
+        }
+
+        public DataSet ExecuteSP(string procName, Dictionary<string, object> parameters)
+        {
+            using (SqlConnection con = new SqlConnection(connectionString))
+            using (SqlCommand cmd = new SqlCommand(procName, con))
+            {
+                cmd.CommandType = CommandType.StoredProcedure;
+                con.Open();
+                SqlCommandBuilder.DeriveParameters(cmd);
+                List<SqlParameter> declared = new List<SqlParameter>();
+                foreach (SqlParameter p in cmd.Parameters)
+                    declared.Add(p);
+                cmd.Parameters.Clear();
+
+                List<KeyValuePair<string, SqlParameter>> outputs = new List<KeyValuePair<string, SqlParameter>>();
+                foreach (var item in parameters)
+                {
+                    string name = item.Key.StartsWith("@") ? item.Key : "@" + item.Key;
+                    SqlParameter param = cmd.Parameters.AddWithValue(name, item.Value ?? DBNull.Value);
+                    SqlParameter match = declared.Find(p => string.Equals(p.ParameterName, name, StringComparison.OrdinalIgnoreCase));
+                    if (match != null && (match.Direction == ParameterDirection.Output || match.Direction == ParameterDirection.InputOutput))
+                    {
+                        param.Direction = ParameterDirection.InputOutput;
+                        param.SqlDbType = match.SqlDbType;
+                        param.Size = match.Size > 0 ? match.Size : -1;
+                        outputs.Add(new KeyValuePair<string, SqlParameter>(item.Key, param));
+                    }
+                }
+
+                DataSet ds = new DataSet();
+                using (SqlDataAdapter da = new SqlDataAdapter(cmd))
+                {
+                    da.Fill(ds);
+                }
+                foreach (var output in outputs)
+                    parameters[output.Key] = output.Value.Value == DBNull.Value ? null : output.Value.Value;
+                return ds;
+            }
+        }
+
+        public DataSet Execute(string sql)
+        {
+            using (SqlConnection con = new SqlConnection(connectionString))
+            using (SqlDataAdapter da = new SqlDataAdapter(sql, con))
+            {
+                DataSet ds = new DataSet();
+                da.Fill(ds);
+                return ds;
+            }
+        }
+
+        public int ExecuteNonQuery(string sql, Dictionary<string, object> parameters)
+        {
+            using (SqlConnection con = new SqlConnection(connectionString))
+            using (SqlCommand cmd = new SqlCommand(sql, con))
+            {
+                foreach (var item in parameters)
+                    cmd.Parameters.AddWithValue(item.Key.StartsWith("@") ? item.Key : "@" + item.Key, item.Value ?? DBNull.Value);
+                con.Open();
+                return cmd.ExecuteNonQuery();
+            }
+        }
+    }
+}
