@@ -100,3 +100,42 @@ CREATE TABLE IF NOT EXISTS tbl_LevelIncomeRate (
     LevelName VARCHAR(50) NOT NULL,
     Percentage DECIMAL(5,2) NOT NULL
 );
+
+-- A member's withdrawal request and, once an admin acts on it, its figures.
+CREATE TABLE IF NOT EXISTS tbl_PaymentRequest (
+    PaymentRequestId INT AUTO_INCREMENT PRIMARY KEY,
+    UserAccountId INT NOT NULL,
+    Amount DECIMAL(18,2) NOT NULL,
+    Remark VARCHAR(500) NULL,
+    RequestDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    Status VARCHAR(20) NOT NULL DEFAULT 'PENDING',
+    ResponseDate DATETIME NULL,
+    RejectionRemark VARCHAR(500) NULL,
+    OpeningBalance DECIMAL(18,2) NULL,
+    DebitAmount DECIMAL(18,2) NULL,
+    ClosingBalance DECIMAL(18,2) NULL,
+    ServiceCharge DECIMAL(18,2) NULL,
+    TDS DECIMAL(18,2) NULL,
+    CreditedAmount DECIMAL(18,2) NULL
+);
+
+-- A product order placed from the cart (paid by UTR number and screenshot), and its lines.
+CREATE TABLE IF NOT EXISTS tbl_PreAppTransaction (
+    PreAppTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+    UserAccountId INT NOT NULL,
+    Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
+    UTRNumber VARCHAR(100) NULL,
+    PaymentSS LONGBLOB NULL,
+    TransactionDate DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP,
+    Status VARCHAR(20) NOT NULL DEFAULT 'PENDING',
+    DeliveryStatus VARCHAR(30) NOT NULL DEFAULT 'PENDING',
+    Remarks VARCHAR(500) NULL
+);
+
+CREATE TABLE IF NOT EXISTS tbl_PreAppTransactionDetails (
+    PreAppTransactionDetailId INT AUTO_INCREMENT PRIMARY KEY,
+    PreAppTransactionId INT NOT NULL,
+    ProductId INT NOT NULL,
+    Quantity INT NOT NULL,
+    Price DECIMAL(18,2) NOT NULL DEFAULT 0
+);
