@@ -11,7 +11,7 @@ fcgi_port=${FCGI_PORT:-9000}
 tds_port=${TDS_PORT:-1433}
 db_port=${DB_PORT:-3307}
 smtp_port=${SMTP_PORT:-2525}
-mkdir -p "$var/log" "$var/mail" "$var/nginx"
+mkdir -p "$var/log" "$var/mail/new" "$var/mail/cur" "$var/mail/tmp" "$var/nginx"
 cd "$top"
 
 wait_port() { # $1 port, $2 name
@@ -43,7 +43,7 @@ dotnet stubs/SqlServer/bin/SqlServer.dll "$tds_port" "Server=127.0.0.1;Port=$db_
 echo $! > "$var/sqlserver.pid"
 wait_port "$tds_port" "SQL Server stand-in"
 
-python3 -m aiosmtpd -n -l "127.0.0.1:$smtp_port" -c aiosmtpd.handlers.Mailbox "$var/mail" > "$var/log/smtp.log" 2>&1 &
+/usr/bin/python3 -m aiosmtpd -n -l "127.0.0.1:$smtp_port" -c aiosmtpd.handlers.Mailbox "$var/mail" > "$var/log/smtp.log" 2>&1 &
 echo $! > "$var/smtp.pid"
 wait_port "$smtp_port" "mail sink"
 
