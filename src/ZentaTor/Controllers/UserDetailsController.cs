@@ -14,6 +14,7 @@ namespace ZentaTor.Controllers
     public class UserDetailsController : ApiController
     {
         [HttpPut]
+        [Route("{id:int}")]
         public IHttpActionResult Put(int id)
         {
             try
