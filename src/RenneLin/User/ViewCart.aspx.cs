@@ -21,6 +21,7 @@ namespace RenneLin.User
                 if (!string.IsNullOrEmpty(cartJson))
                 {
                     Session["CartJson"] = cartJson;
+                    MViewPaymentCart.ActiveViewIndex = 0;
                 }
             }
             catch (Exception ex)
@@ -87,6 +88,8 @@ namespace RenneLin.User
                 DataTable dtProducts = new DataTable();
                 dtProducts.Columns.Add("ProductId", typeof(int));
                 dtProducts.Columns.Add("Quantity", typeof(int));
+                foreach (var item in new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<System.Collections.Generic.List<System.Collections.Generic.Dictionary<string, object>>>(cartJson))
+                    dtProducts.Rows.Add(Convert.ToInt32(item["ProductId"]), Convert.ToInt32(item["Quantity"]));
 
 
 

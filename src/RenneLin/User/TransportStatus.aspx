@@ -1,0 +1,44 @@
+<%@ Page Title="Transport status" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="TransportStatus.aspx.cs" Inherits="RenneLin.User.TransportStatus" %>
+
+<asp:Content ContentPlaceHolderID="Body" runat="server">
+    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
+    <h2>Transport status</h2>
+    <p>
+        Delivery
+        <asp:DropDownList ID="Status" runat="server" AutoPostBack="true" OnSelectedIndexChanged="Status_SelectedIndexChanged">
+            <asp:ListItem Value="">All</asp:ListItem>
+            <asp:ListItem>Pending</asp:ListItem>
+            <asp:ListItem>Dispatched</asp:ListItem>
+            <asp:ListItem Value="InTransit">In Transit</asp:ListItem>
+            <asp:ListItem>Delivered</asp:ListItem>
+            <asp:ListItem>Cancelled</asp:ListItem>
+            <asp:ListItem>Returned</asp:ListItem>
+        </asp:DropDownList>
+        From <asp:TextBox ID="FromDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+    </p>
+    <table id="orders">
+        <thead><tr><th>#</th><th>Date</th><th>Name</th><th>Email</th><th>Phone</th><th>Pincode</th><th>Address</th><th>Amount</th><th>UTR</th><th>Delivery</th><th>View Order</th><th>Status</th></tr></thead>
+        <tbody id="RequestList" runat="server"></tbody>
+    </table>
+    <div id="orderDetailsModal" class="modal">
+        <div id="orderDetailsContent"></div>
+        <button type="button" onclick="this.parentNode.classList.remove('active')">Close</button>
+    </div>
+    <script>
+        // TextMode="Date" renders here without its value: the boxes become date inputs in the browser instead.
+        document.getElementById('FromDate').type = document.getElementById('ToDate').type = 'date';
+        // Shows the order's row as a list of its table's headings and values.
+        function showOrderDetailsPopup(id) {
+            var cells = event.target.closest('tr').cells, heads = document.querySelectorAll('#orders th'), html = '<p>Order ' + id + '</p>';
+            for (var i = 1; i < cells.length; i++) {
+                var select = cells[i].querySelector('select');
+                if (!cells[i].querySelector('button'))
+                    html += '<p><strong>' + heads[i].textContent + ':</strong> ' + (select ? select.options[select.selectedIndex].text : cells[i].innerHTML) + '</p>';
+            }
+            document.getElementById('orderDetailsContent').innerHTML = html;
+            document.getElementById('orderDetailsModal').classList.add('active');
+        }
+    </script>
+</asp:Content>
