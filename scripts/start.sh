@@ -47,7 +47,7 @@ wait_port "$tds_port" "SQL Server stand-in"
 echo $! > "$var/smtp.pid"
 wait_port "$smtp_port" "mail sink"
 
-MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$top/src/RenneLin" /socket=tcp:127.0.0.1:"$fcgi_port" \
+fastcgi-mono-server4 /applications=/:"$top/src/RenneLin" /socket=tcp:127.0.0.1:"$fcgi_port" \
     > "$var/log/fastcgi.log" 2>&1 &
 echo $! > "$var/fastcgi.pid"
 wait_port "$fcgi_port" fastcgi-mono-server4
