@@ -20,6 +20,7 @@ namespace RenneLin.User
                 ComplaitnReqestGridBind();
                 courseBind();
             }
+            else if (Request[postEventSourceID] == "REJECT") RejectKycRequest(uxhidden.Value); // the remark modal's submit
         }
         protected void uxcriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
