@@ -267,9 +267,9 @@ namespace RenneLin.User
                 // Setup SMTP client
                 var smtp = new SmtpClient
                 {
-                    Host = "smtp.gmail.com",
-                    Port = 587,
-                    EnableSsl = true,
+                    Host = System.Configuration.ConfigurationManager.AppSettings["SmtpHost"],
+                    Port = int.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpPort"]),
+                    EnableSsl = bool.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpEnableSsl"]),
                     DeliveryMethod = SmtpDeliveryMethod.Network,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(fromAddress.Address, "YOUR_SMTP_APP_PASSWORD")

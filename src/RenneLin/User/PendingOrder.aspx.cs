@@ -161,7 +161,7 @@ namespace RenneLin.User
             {
                 { "@p_Mode", 1 },
                 { "@p_FromDate", FromDate.Text },
-                { "@p_ToDate", ToDate.Text},
+                { "@p_ToDate", DateTime.Parse(ToDate.Text).AddDays(1).ToString("yyyy-MM-dd")},
                 { "@p_Status", string.IsNullOrEmpty(Status.SelectedValue) ? null : Status.SelectedValue }
             };
 

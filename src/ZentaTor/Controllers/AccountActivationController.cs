@@ -34,6 +34,7 @@ namespace ZentaTor.Controllers
                 };
                 var dataAccess = new RenneLin.GARNEZOServices.DataAccess();
                 dataAccess.ExecuteSP("pr_AccountActivation", parameters);
+                outEmail = Convert.ToString(parameters["@OutEmailForInvoice"]); status = Convert.ToInt32(parameters["@STATUS"]); outname = Convert.ToString(parameters["@Name"]);
                 if( outEmail !="" && status!=0)
                 {
                     SendInvoiceNdEmail(outEmail, status, outname,id);
@@ -82,9 +83,9 @@ namespace ZentaTor.Controllers
             // Configure SmtpClient
             SmtpClient smtp = new SmtpClient
                 {
-                    Host = "smtp.gmail.com",
-                    Port = 587,
-                    EnableSsl = true,
+                    Host = System.Configuration.ConfigurationManager.AppSettings["SmtpHost"],
+                    Port = int.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpPort"]),
+                    EnableSsl = bool.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpEnableSsl"]),
                     DeliveryMethod = SmtpDeliveryMethod.Network,
                     UseDefaultCredentials = false,
                     Credentials = new NetworkCredential(from.Address, "<SMTP_APP_PASSWORD>")
@@ -102,7 +103,7 @@ namespace ZentaTor.Controllers
                     if (status == 1 && id != 0)
                     {
                         RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
-                        ds = dataAccess.ExecuteSP($@"
+                        ds = dataAccess.Execute($@"
                     SELECT FORMAT(a.RegistrationDate,'dd-MMM-yyyy') as RegistrationDate, A.PhoneNo,
                            (SELECT Name FROM tbl_State S WHERE S.StateId = A.StateId) + ',' +
                            (SELECT Name FROM tbl_City S WHERE S.CityId = A.CityId) + ',' +

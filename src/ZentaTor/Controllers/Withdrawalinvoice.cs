@@ -82,9 +82,9 @@ namespace ZentaTor.Controllers
                 // Configure SmtpClient
                 SmtpClient smtp = new SmtpClient
                 {
-                    Host = "smtp.gmail.com",
-                    Port = 587,
-                    EnableSsl = true,
+                    Host = System.Configuration.ConfigurationManager.AppSettings["SmtpHost"],
+                    Port = int.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpPort"]),
+                    EnableSsl = bool.Parse(System.Configuration.ConfigurationManager.AppSettings["SmtpEnableSsl"]),
                     DeliveryMethod = SmtpDeliveryMethod.Network,
                     UseDefaultCredentials = false,
                     Credentials = new System.Net.NetworkCredential(from.Address, "<SMTP_APP_PASSWORD>") // Use app password
