@@ -128,7 +128,7 @@ namespace RenneLin.User
                 var da = new DataAccess();
                 da.ExecuteSP("pr_KYCDetails", KycDetails);
 
-                ShowMessage("success", "Thanks for submitting your documents we'll verify it and complete your KYC as soon as possible.");
+                ShowMessage("success", "Thanks for submitting your documents we\\'ll verify it and complete your KYC as soon as possible.");
                 // The label is set before the reload so the user sees PENDING at once;
                 // GetKYCSDetails then sets the badges and locks the form from the stored status.
                 uxPanLabel.Text = "PENDING";
