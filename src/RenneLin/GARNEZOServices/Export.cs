@@ -21,7 +21,9 @@ namespace RenneLin.GARNEZOServices
                 response.AddHeader("Content-Disposition", "attachment;filename=\"" + fileName + ".xlsx\"");
                 stream.WriteTo(response.OutputStream);
                 response.Flush();
-                response.End();
+                // Nothing of the page may follow the file; Response.End does not always stop it under Mono.
+                response.SuppressContent = true;
+                HttpContext.Current.ApplicationInstance.CompleteRequest();
             }
         }
     }

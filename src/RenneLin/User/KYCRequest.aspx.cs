@@ -241,10 +241,8 @@ namespace RenneLin.User
 
             HttpContext.Current.Response.Output.Write(sw.ToString());
             HttpContext.Current.Response.Flush();
-            // End stops page processing so none of the page markup is added to the file; in
-            // ASP.NET it does this by throwing ThreadAbortException, which the catch in Page_Load
-            // sees.
-            HttpContext.Current.Response.End();
+            HttpContext.Current.Response.SuppressContent = true;
+            HttpContext.Current.ApplicationInstance.CompleteRequest();
         }
 
         /// <summary>

@@ -214,7 +214,8 @@ namespace RenneLin.User
 
             HttpContext.Current.Response.Output.Write(sw.ToString());
             HttpContext.Current.Response.Flush();
-            HttpContext.Current.Response.End();
+            HttpContext.Current.Response.SuppressContent = true;
+            HttpContext.Current.ApplicationInstance.CompleteRequest();
         }
         protected void Status_SelectedIndexChanged(object sender, EventArgs e)
         {
