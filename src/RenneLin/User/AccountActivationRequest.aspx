@@ -45,8 +45,8 @@
             <asp:ListItem Value="APPROVED">Approved</asp:ListItem>
             <asp:ListItem Value="REJECTED">Rejected</asp:ListItem>
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <asp:Button ID="Download" runat="server" Text="Download" OnClick="Download_Click" />
     </p>
     <asp:GridView ID="Requests" runat="server" AllowPaging="true" OnPageIndexChanging="Requests_PageIndexChanging"

@@ -6,9 +6,9 @@
     <h2>Dashboard</h2>
     <p>
         <asp:Label ID="Label1" runat="server" Text="From" AssociatedControlID="FromDate" />
-        <asp:TextBox ID="FromDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
         <asp:Label ID="Label22" runat="server" Text="To" AssociatedControlID="ToDate" />
-        <asp:TextBox ID="ToDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <a href="#" onclick="__doPostBack('DOWNLOAD', ''); setTimeout(function () { document.getElementById('__EVENTTARGET').value = ''; }, 0); return false;">DOWNLOAD</a>
     </p>
     <table>

@@ -11,8 +11,8 @@
             <asp:ListItem>APPROVED</asp:ListItem>
             <asp:ListItem>REJECTED</asp:ListItem>
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <button type="button" onclick="__doPostBack('DOWNLOAD', '')">Export</button>
     </p>
     <table border="1">
@@ -34,8 +34,6 @@
     </div>
 
     <script>
-        // TextMode="Date" renders here without its value: the boxes become date inputs in the browser instead.
-        document.getElementById('FromDate').type = document.getElementById('ToDate').type = 'date';
         // The row buttons have no type, so each click would also submit the form: cancel that first.
         var kycRejectId;
         function ProcessKycRequest(status, id) {

@@ -38,8 +38,8 @@
             <asp:DropDownList ID="drpCity" runat="server" AutoPostBack="true" OnSelectedIndexChanged="drpCity_SelectedIndexChanged" />
         </asp:View>
     </asp:MultiView>
-    From <asp:TextBox ID="FromDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-    To <asp:TextBox ID="ToDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+    From <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+    To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
     <a href="#" onclick="__doPostBack('DOWNLOAD', ''); setTimeout(function () { document.getElementById('__EVENTTARGET').value = ''; }, 0); return false;">Download</a>
     <asp:GridView ID="Details" runat="server" AutoGenerateColumns="true" />
 </asp:Content>

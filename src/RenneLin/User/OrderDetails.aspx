@@ -15,8 +15,8 @@
             <asp:ListItem>Cancelled</asp:ListItem>
             <asp:ListItem>Returned</asp:ListItem>
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" ClientIDMode="Static" onchange="filterOrders()" />
-        To <asp:TextBox ID="ToDate" runat="server" ClientIDMode="Static" onchange="filterOrders()" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" ClientIDMode="Static" onchange="filterOrders()" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" ClientIDMode="Static" onchange="filterOrders()" />
     </p>
     <table id="orders">
         <thead><tr><th>#</th><th>Date</th><th>Name</th><th>Email</th><th>Phone</th><th>Pincode</th><th>Address</th><th>Amount</th><th>View Order</th><th>Status</th></tr></thead>
@@ -27,8 +27,6 @@
         <button type="button" onclick="this.parentNode.classList.remove('active')">Close</button>
     </div>
     <script>
-        // TextMode="Date" renders here without its value: the boxes become date inputs in the browser instead.
-        document.getElementById('FromDate').type = document.getElementById('ToDate').type = 'date';
         // Shows the order's row as a list of its table's headings and values.
         function showOrderDetailsPopup(id) {
             var cells = event.target.closest('tr').cells, heads = document.querySelectorAll('#orders th'), html = '<p>Order ' + id + '</p>';

@@ -10,8 +10,8 @@
             <asp:ListItem Value="APPROVED">Approved</asp:ListItem>
             <asp:ListItem Value="REJECTED">Rejected</asp:ListItem>
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <button type="button" onclick="__doPostBack('DOWNLOAD', ''); setTimeout(function () { theForm.__EVENTTARGET.value = ''; }, 0);">Download</button>
     </p>
     <table border="1">

@@ -25,8 +25,8 @@
             <asp:Button ID="uxClear" runat="server" Text="Clear" OnClick="uxClear_Click" />
         </asp:View>
     </asp:MultiView>
-    <p>From <asp:TextBox ID="FromDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+    <p>From <asp:TextBox ID="FromDate" runat="server" CssClass="date" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" ClientIDMode="Static" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <asp:Label ID="dslable" runat="server" />
     </p>
     <asp:GridView ID="uxComplaitnReqestGrid" runat="server" AllowPaging="true" EmptyDataText="No tickets."
@@ -50,8 +50,6 @@
         <button type="button" onclick="document.getElementById('remarkModal').classList.remove('active')">Cancel</button>
     </div>
     <script>
-        // TextMode="Date" renders here without its value: the boxes become date inputs in the browser instead.
-        document.getElementById('FromDate').type = document.getElementById('ToDate').type = 'date';
         function openModal() { document.getElementById('remarkModal').classList.add('active'); }
     </script>
 </asp:Content>

@@ -43,8 +43,8 @@
             <asp:ListItem Value="1" Text="Active" />
             <asp:ListItem Value="0" Text="Inactive" />
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" placeholder="yyyy-mm-dd" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
     </asp:Panel>
     <asp:Button ID="Download" runat="server" Text="Download" OnClick="Download_Click" />
     <asp:MultiView ID="UserSummer" runat="server">

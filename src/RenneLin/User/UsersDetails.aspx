@@ -47,9 +47,9 @@
         <asp:Label ID="Label3" runat="server" Text="Status" />
         <asp:DropDownList ID="drpStatus" runat="server" AutoPostBack="true" OnSelectedIndexChanged="drpStatus_SelectedIndexChanged" />
         <asp:Label ID="Label1" runat="server" Text="From" />
-        <asp:TextBox ID="FromDate" runat="server" TextMode="Date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
         <asp:Label ID="Label22" runat="server" Text="To" />
-        <asp:TextBox ID="ToDate" runat="server" TextMode="Date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <button type="button" onclick="__doPostBack('DOWNLOAD', ''); setTimeout(function () { theForm.__EVENTTARGET.value = ''; theForm.__EVENTARGUMENT.value = ''; }, 0);">Download</button>
     </p>
     <table border="1">

@@ -73,8 +73,8 @@
             <asp:ListItem>COMPLETE</asp:ListItem>
             <asp:ListItem>CANCEL</asp:ListItem>
         </asp:DropDownList>
-        From <asp:TextBox ID="FromDate" runat="server" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
-        To <asp:TextBox ID="ToDate" runat="server" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
+        From <asp:TextBox ID="FromDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="FromDate_TextChanged" />
+        To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <button type="button" onclick="exportRequests()">Export</button>
     </p>
     <table>
