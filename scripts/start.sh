@@ -6,11 +6,12 @@
 set -euo pipefail
 top=$(cd "$(dirname "$0")/.." && pwd)
 var=$top/var
-site_port=${SITE_PORT:-8080}
-fcgi_port=${FCGI_PORT:-9000}
-tds_port=${TDS_PORT:-1433}
-db_port=${DB_PORT:-3307}
-smtp_port=${SMTP_PORT:-2525}
+# Web.config names the stand-in's and the mail sink's ports; the tests name the site's and MariaDB's.
+site_port=8080
+fcgi_port=9000
+tds_port=1433
+db_port=3307
+smtp_port=2525
 mkdir -p "$var/log" "$var/mail/new" "$var/mail/cur" "$var/mail/tmp" "$var/nginx"
 cd "$top"
 
@@ -31,7 +32,7 @@ if [ ! -d "$var/mysql" ]; then
 fi
 mysqld --no-defaults --user=root --datadir="$var/mysql" --socket="$var/mysqld.sock" --port="$db_port" \
     --bind-address=127.0.0.1 --lower_case_table_names=1 --pid-file="$var/mysqld.pid" \
-    --log-error="$var/log/mysqld.log" &
+    --log-error="$var/log/mysqld.log" > /dev/null 2>&1 &
 wait_port "$db_port" MariaDB
 mysql --socket="$var/mysqld.sock" -uroot -e "DROP DATABASE IF EXISTS rennelin; CREATE DATABASE rennelin CHARACTER SET utf8mb4"
 for f in db/*.sql; do
@@ -47,7 +48,7 @@ wait_port "$tds_port" "SQL Server stand-in"
 echo $! > "$var/smtp.pid"
 wait_port "$smtp_port" "mail sink"
 
-fastcgi-mono-server4 /applications=/:"$top/src/RenneLin" /socket=tcp:127.0.0.1:"$fcgi_port" \
+(cd "$var" && exec fastcgi-mono-server4 /applications=/:"$top/src/RenneLin" /socket=tcp:127.0.0.1:"$fcgi_port") \
     > "$var/log/fastcgi.log" 2>&1 &
 echo $! > "$var/fastcgi.pid"
 wait_port "$fcgi_port" fastcgi-mono-server4
@@ -65,6 +66,11 @@ http {
     uwsgi_temp_path $var/nginx/uwsgi;
     scgi_temp_path $var/nginx/scgi;
     client_max_body_size 20m;
+    # The one FastCGI server twice: a GET that it leaves unanswered (seen now and then under Mono) is asked again.
+    upstream site {
+        server 127.0.0.1:$fcgi_port max_fails=0;
+        server 127.0.0.1:$fcgi_port max_fails=0;
+    }
     server {
         listen 127.0.0.1:$site_port;
         root $top/src/RenneLin;
@@ -73,8 +79,8 @@ http {
             include /etc/nginx/fastcgi_params;
             fastcgi_param PATH_INFO "";
             fastcgi_param SCRIPT_FILENAME \$document_root\$fastcgi_script_name;
-            fastcgi_read_timeout 300;
-            fastcgi_pass 127.0.0.1:$fcgi_port;
+            fastcgi_read_timeout 60;
+            fastcgi_pass site;
         }
     }
 }

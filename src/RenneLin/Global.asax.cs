@@ -24,7 +24,8 @@ namespace RenneLin
                 && Request.AppRelativeCurrentExecutionFilePath.StartsWith("~/User/", StringComparison.OrdinalIgnoreCase)
                 && AuthenticationHelper.CurrentUser() == null)
             {
-                Response.Redirect("/Login");
+                Response.Redirect("/Login", false);
+                CompleteRequest();
             }
         }
     }
