@@ -5,6 +5,8 @@ top=$(cd "$(dirname "$0")/.." && pwd)
 "$top/scripts/start.sh" || { "$top/scripts/stop.sh"; exit 1; }
 dotnet test "$top/tests/RenneLin.Tests/RenneLin.Tests.csproj" --logger "console;verbosity=normal" "$@" 2>&1 | tee "$top/var/log/test.log"
 rc=${PIPESTATUS[0]}
-sed -n 's/.*Failed: *\([0-9]*\), Passed: *\([0-9]*\).*/\2 passed, \1 failed/p' "$top/var/log/test.log" | tail -n 1
+passed=$(sed -n 's/^ *Passed: *\([0-9]*\)$/\1/p' "$top/var/log/test.log" | tail -n 1)
+failed=$(sed -n 's/^ *Failed: *\([0-9]*\)$/\1/p' "$top/var/log/test.log" | tail -n 1)
+echo "${passed:-0} passed, ${failed:-0} failed"
 "$top/scripts/stop.sh"
 exit $rc
