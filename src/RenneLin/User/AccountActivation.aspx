@@ -1,7 +1,7 @@
 <%@ Page Title="Account Activation" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="AccountActivation.aspx.cs" Inherits="RenneLin.User.AccountActivation" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <asp:ScriptManager ID="ScriptManager1" runat="server" />
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Account activation</h2>
     <p>Request status: <asp:Label ID="Status" runat="server" /> <asp:Label ID="StatusMessage" runat="server" /></p>
     <asp:MultiView ID="ViewAccActivation" runat="server">

@@ -1,7 +1,7 @@
 <%@ Page Title="Activation Requests" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="AccountActivationRequest.aspx.cs" Inherits="RenneLin.User.AccountActivationRequest" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <asp:ScriptManager ID="ScriptManager1" runat="server" />
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Account activation requests <asp:Label ID="uxCustomerName" runat="server" /></h2>
     <p>Search by
         <asp:DropDownList ID="uxcriteria" runat="server" AutoPostBack="true" OnSelectedIndexChanged="uxcriteria_SelectedIndexChanged">

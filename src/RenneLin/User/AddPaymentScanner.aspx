@@ -1,7 +1,6 @@
 <%@ Page Title="Payment scanners" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="AddPaymentScanner.aspx.cs" Inherits="RenneLin.User.AddPaymentScanner" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Payment scanners</h2>
     <p>Name <asp:TextBox ID="ScannerName" runat="server" />

@@ -1,7 +1,6 @@
 <%@ Page Title="Franchise panel" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="FranchisePanel.aspx.cs" Inherits="RenneLin.User.FranchisePanel" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Franchise panel</h2>
     <p>

@@ -1,7 +1,6 @@
 <%@ Page Title="KYC Requests" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="KYCRequest.aspx.cs" Inherits="RenneLin.User.KYCRequest" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>KYC requests</h2>
     <p>Status

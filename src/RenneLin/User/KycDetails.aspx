@@ -1,7 +1,6 @@
 <%@ Page Title="KYC" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="KycDetails.aspx.cs" Inherits="RenneLin.User.KycDetails" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>KYC <span id="KYCStatus" runat="server" class="status-badge">Not submitted</span></h2>
     <p id="KYCRemarks" runat="server">Upload your documents and bank details to complete your KYC.</p>

@@ -1,7 +1,6 @@
 <%@ Page Title="Level Distribution" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="LevelDistributionDetails.aspx.cs" Inherits="RenneLin.User.LevelDistributionDetails" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Level Distribution</h2>
     <asp:Label ID="uxCustomerName" runat="server" Text="Search by" AssociatedControlID="uxcriteria" />

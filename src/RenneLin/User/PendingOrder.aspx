@@ -1,7 +1,7 @@
 <%@ Page Title="Pending Orders" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="PendingOrder.aspx.cs" Inherits="RenneLin.User.PendingOrder" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <asp:ScriptManager ID="ScriptManager1" runat="server" />
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Pending orders</h2>
     <p>Status
         <asp:DropDownList ID="Status" runat="server" AutoPostBack="true" OnSelectedIndexChanged="Status_SelectedIndexChanged">

@@ -1,7 +1,6 @@
 <%@ Page Title="Member Details" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="ShowDetails.aspx.cs" Inherits="RenneLin.User.ShowDetails" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2><%: PageHeading %></h2>
     <asp:GridView ID="List1" runat="server" Visible="false" AutoGenerateColumns="true" />

@@ -1,6 +1,7 @@
 <%@ Page Title="Site Content" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="SiteContent.aspx.cs" Inherits="RenneLin.User.SiteContent" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Site content</h2>
     <p>Phone <asp:TextBox ID="PhoneNo" runat="server" /></p>
     <p>WhatsApp <asp:TextBox ID="WhatsappNo" runat="server" /></p>

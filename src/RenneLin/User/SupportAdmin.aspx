@@ -1,7 +1,6 @@
 <%@ Page Title="Support Tickets" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="SupportAdmin.aspx.cs" Inherits="RenneLin.User.SupportAdmin" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Support tickets <asp:Label ID="uxCustomerName" runat="server" /></h2>
     <p>Search by

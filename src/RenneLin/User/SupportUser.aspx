@@ -1,7 +1,6 @@
 <%@ Page Title="Support" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="SupportUser.aspx.cs" Inherits="RenneLin.User.SupportUser" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Raise a support ticket</h2>
     <p>Full name

@@ -1,7 +1,6 @@
 <%@ Page Title="TDS Details" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="TDSDetails.aspx.cs" Inherits="RenneLin.User.TDSDetails" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>TDS Details</h2>
     <asp:Button ID="Download" runat="server" Text="Download" OnClick="Download_Click" />

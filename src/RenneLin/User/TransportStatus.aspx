@@ -1,7 +1,6 @@
 <%@ Page Title="Transport status" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="TransportStatus.aspx.cs" Inherits="RenneLin.User.TransportStatus" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Transport status</h2>
     <p>

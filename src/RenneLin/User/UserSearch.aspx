@@ -1,7 +1,6 @@
 <%@ Page Title="Add / Update Member" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="UserSearch.aspx.cs" Inherits="RenneLin.User.UserSearch" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Add / Update Member</h2>
     <p>

@@ -1,7 +1,6 @@
 <%@ Page Title="Account Summary" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="UserSummery.aspx.cs" Inherits="RenneLin.User.UserSummery" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Account Summary</h2>
     <asp:Panel ID="Filter" runat="server">

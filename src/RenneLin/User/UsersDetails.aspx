@@ -1,7 +1,6 @@
 <%@ Page Title="Users" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="UsersDetails.aspx.cs" Inherits="RenneLin.User.UsersDetails" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Users <asp:Label ID="uxCustomerName" runat="server" /></h2>
     <p>

@@ -1,7 +1,6 @@
 <%@ Page Title="Cart" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="ViewCart.aspx.cs" Inherits="RenneLin.User.ViewCart" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Cart</h2>
     <table>

@@ -38,7 +38,6 @@
     </script>
 </asp:Content>
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <%-- Mono renders the code's ScriptManager.RegisterStartupScript scripts only on a page with a ScriptManager. --%>
     <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Withdrawal Requests <asp:Label ID="uxCustomerName" runat="server" /></h2>
     <p>

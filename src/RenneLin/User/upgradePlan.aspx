@@ -1,7 +1,7 @@
 <%@ Page Title="Upgrade Plan" Language="C#" MasterPageFile="~/Site.Master" AutoEventWireup="true" CodeBehind="upgradePlan.aspx.cs" Inherits="RenneLin.User.upgradePlan" %>
 
 <asp:Content ContentPlaceHolderID="Body" runat="server">
-    <asp:ScriptManager ID="ScriptManager1" runat="server" />
+    <asp:ScriptManager ID="PageScripts" runat="server" EnablePartialRendering="false" />
     <h2>Course upgrade</h2>
     <div id="StatusWrapper" runat="server" visible="false">
         <span id="Status" runat="server"></span>
