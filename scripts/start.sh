@@ -4,6 +4,7 @@
 # stubs/SqlServer, a mail sink that keeps every message as a file under var/mail, fastcgi-mono-server4 and
 # nginx. Stop it with scripts/stop.sh.
 set -euo pipefail
+export PATH="$PATH:/usr/sbin:/sbin"
 top=$(cd "$(dirname "$0")/.." && pwd)
 var=$top/var
 # Web.config names the stand-in's and the mail sink's ports; the tests name the site's and MariaDB's.
