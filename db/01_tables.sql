@@ -119,9 +119,13 @@ CREATE TABLE IF NOT EXISTS tbl_PaymentRequest (
     CreditedAmount DECIMAL(18,2) NULL
 );
 
+-- Product orders and course requests (tbl_UserAccountPreApprove) draw their ids from one sequence: the pending
+-- orders page hands an order's id to readers of course requests, so no order id may name another member's request.
+CREATE SEQUENCE IF NOT EXISTS seq_PreApproval;
+
 -- A product order placed from the cart (paid by UTR number and screenshot), and its lines.
 CREATE TABLE IF NOT EXISTS tbl_PreAppTransaction (
-    PreAppTransactionId INT AUTO_INCREMENT PRIMARY KEY,
+    PreAppTransactionId INT NOT NULL DEFAULT (NEXT VALUE FOR seq_PreApproval) PRIMARY KEY,
     UserAccountId INT NOT NULL,
     Amount DECIMAL(18,2) NOT NULL DEFAULT 0,
     UTRNumber VARCHAR(100) NULL,

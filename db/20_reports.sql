@@ -93,13 +93,12 @@ BEGIN
         GROUP BY YEAR(TheDate), MONTH(TheDate)
         ORDER BY YEAR(TheDate), MONTH(TheDate);
 
-        SELECT pc.PurchasedCoursId, pc.CourseId, COALESCE(p.ProductName, c.Course) AS CourseName, p.Description,
-               p.ImagePath, pc.Amount, pc.PurchasedDate
-        FROM tbl_PurchasedCourses pc
-        LEFT JOIN tbl_Products p ON p.ProductID = pc.ProductID
-        LEFT JOIN tbl_Courses c ON c.CourseId = pc.CourseId
-        WHERE pc.UserAccountId = p_UserAccountId
-        ORDER BY pc.PurchasedDate DESC, pc.PurchasedCoursId DESC;
+        -- Course cards: every course, each with the date the member bought it (NULL if not held).
+        SELECT c.CourseId, c.Course AS CourseName, NULL AS ImagePath, c.Price AS Amount, MAX(pc.PurchasedDate) AS PurchasedDate
+        FROM tbl_Courses c
+        LEFT JOIN tbl_PurchasedCourses pc ON pc.CourseId = c.CourseId AND pc.UserAccountId = p_UserAccountId
+        GROUP BY c.CourseId, c.Course, c.Price
+        ORDER BY c.CourseId;
     END IF;
     DROP TEMPORARY TABLE tmp_Dash;
 END //

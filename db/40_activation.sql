@@ -3,7 +3,7 @@
 -- member's details as they were, until an admin approves or rejects it; the member's own view of it is kept in
 -- tbl_AccountActivationRequest (one row per member) or tbl_AccountUpgradationRequest (one row per request).
 CREATE TABLE IF NOT EXISTS tbl_UserAccountPreApprove (
-    UserAccountPreApproveId INT AUTO_INCREMENT PRIMARY KEY,
+    UserAccountPreApproveId INT NOT NULL DEFAULT (NEXT VALUE FOR seq_PreApproval) PRIMARY KEY,
     UserAccountId INT NOT NULL,
     FirstName VARCHAR(100) NOT NULL,
     LastName VARCHAR(100) NOT NULL DEFAULT '',
@@ -53,7 +53,7 @@ BEGIN
            c.CourseId, c.Price, p_UTRNumber, p_PaymentSS
     FROM tbl_UserAccount u JOIN tbl_Courses c ON c.CourseId = p_CourseId
     WHERE u.UserAccountId = p_UserAccountId;
-    SET p_Id = IF(ROW_COUNT() = 0, NULL, LAST_INSERT_ID());
+    SET p_Id = IF(ROW_COUNT() = 0, NULL, PREVIOUS VALUE FOR seq_PreApproval);
 END //
 
 -- Mode 1: a member asks for activation (sends p_UserAccountId) or the admin lists requests (sends dates).

@@ -68,7 +68,7 @@ BEGIN
         END IF;
         INSERT INTO tbl_PreAppTransaction (UserAccountId, Amount, UTRNumber, DeliveryStatus, Remarks)
         VALUES (p_UserAccountId, v_Amount, P_UTRNumber, 'Pending', p_Remark);
-        SET v_Id = LAST_INSERT_ID();
+        SET v_Id = PREVIOUS VALUE FOR seq_PreApproval;
         INSERT INTO tbl_PreAppTransactionDetails (PreAppTransactionId, ProductId, Quantity, Price)
         SELECT v_Id, l.ProductId, l.Quantity, p.Price
         FROM p_ProductList l JOIN tbl_Products p ON p.ProductID = l.ProductId

@@ -73,8 +73,14 @@ public class ActivationTests
     public async Task MemberAsksForCourseUpgradeWithScreenshotAndThenSeesItsStatus()
     {
         var (id, email) = NewMember();
+        Db.Run("INSERT INTO tbl_PurchasedCourses (UserAccountId, CourseId, Amount) VALUES (@i, 1, 700)", ("@i", id));
+        Db.Run("INSERT INTO tbl_PurchasedCourses (UserAccountId, ProductID, Amount) VALUES (@i, 9, 150)", ("@i", id));
         var member = await Site.SignedIn(email, Password);
-        var page = await member.Get("/User/upgradePlan?id=2");
+        // The Dashboard's cards list every course, held or not, each by its id.
+        var dashboard = await member.Get("/User/Dashboard");
+        Assert.Contains("href='/User/upgradePlan?id=1'>Basic Plan</a>", dashboard.Html);
+        Assert.DoesNotContain("upgradePlan?id='", dashboard.Html);
+        var page = await member.Get(Regex.Match(dashboard.Html, "href='(/User/upgradePlan\\?id=\\d+)'>Pro Plan</a>").Groups[1].Value);
         Assert.Contains("value=\"Pro Plan\"", page.Html);
         Assert.Contains("value=\"1200.00\"", page.Html);
 
@@ -92,7 +98,6 @@ public class ActivationTests
         Assert.Equal("Processing", page.TextOf("Status"));
         Assert.DoesNotContain("Send request", page.Html);
         // A course already bought shows as active.
-        Db.Run("INSERT INTO tbl_PurchasedCourses (UserAccountId, CourseId, Amount) VALUES (@i, 1, 700)", ("@i", id));
         page = await member.Get("/User/upgradePlan?id=1");
         Assert.Equal("Activate", page.TextOf("Status"));
         Assert.Equal("This course is activated.", page.TextOf("Remarks"));
@@ -176,10 +181,14 @@ public class ActivationTests
         Db.Run("INSERT INTO tbl_PreAppTransaction (UserAccountId, Amount, UTRNumber, Remarks) VALUES (@u, 450, @t, 'PRODUCT-PURCHASE')", ("@u", buyer), ("@t", utr));
         int order = Convert.ToInt32(Db.Scalar("SELECT PreAppTransactionId FROM tbl_PreAppTransaction WHERE UTRNumber = @t", ("@t", utr)));
         Db.Run("INSERT INTO tbl_PreAppTransactionDetails (PreAppTransactionId, ProductId, Quantity, Price) VALUES (@o, 9, 3, 150)", ("@o", order));
+        // Members ask for activation until a request's id reaches the order's: no request may carry the order's id.
+        do { var (_, other) = NewMember(); await RequestActivation(await Site.SignedIn(other, Password), "BasicPlan", "OT" + order); }
+        while (Convert.ToInt32(Db.Scalar("SELECT MAX(UserAccountPreApproveId) FROM tbl_UserAccountPreApprove")) < order);
         var admin = await Site.SignedIn("admin@rennelin.local", "Admin@123");
 
         var page = await admin.Get("/User/PendingOrder");
         Assert.Contains(utr, page.Html);
+        Assert.Contains("function showOrderDetailsPopup(id)", page.Html);
         Assert.Contains($"href='/User/GetImage?source=PaymentImage&id={order}'", page.Html);
         Assert.Contains($"ProcessAccActivationRequest(\"APPROVED\", null, {order})", page.Html);
 
@@ -187,7 +196,8 @@ public class ActivationTests
         Assert.True(put.IsSuccessStatusCode);
         Assert.Equal("APPROVED", Db.Scalar("SELECT Status FROM tbl_PreAppTransaction WHERE PreAppTransactionId = @o", ("@o", order)));
         Assert.Equal(450m, Sum("SELECT SUM(Amount) FROM tbl_PurchasedCourses WHERE UserAccountId = @u AND ProductID = 9", ("@u", buyer)));
-        await MailTo(email, "Welcome to Sunrise Learning Trust");
+        var mail = await MailTo(email, "Welcome to Sunrise Learning Trust");
+        Assert.DoesNotContain("Invoice.pdf", mail);
         // A decided order stays as it is.
         await admin.Http.PutAsJsonAsync($"/api/AccountActivation/{order}", new { Status = "REJECTED", Remark = "late" });
         Assert.Equal("APPROVED", Db.Scalar("SELECT Status FROM tbl_PreAppTransaction WHERE PreAppTransactionId = @o", ("@o", order)));

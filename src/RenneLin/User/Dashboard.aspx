@@ -40,13 +40,13 @@
 
     <asp:MultiView ID="OtherDtls" runat="server">
         <asp:View ID="ForUser" runat="server">
-            <h3>My Courses</h3>
+            <h3>Courses</h3>
             <asp:Repeater ID="Courses" runat="server">
                 <ItemTemplate>
                     <div class="course">
                         <img src='<%# Eval("CourseImgFullPath") %>' alt="" width="80" />
                         <a href='/User/upgradePlan?id=<%# Eval("CourseId") %>'><%# HttpUtility.HtmlEncode(Eval("CourseName")) %></a>
-                        <%# HttpUtility.HtmlEncode(Eval("Amount", "{0:0.00}")) %> (<%# HttpUtility.HtmlEncode(Eval("PurchasedDate", "{0:yyyy-MM-dd}")) %>)
+                        <%# HttpUtility.HtmlEncode(Eval("Amount", "{0:0.00}")) %> <%# Eval("PurchasedDate") == DBNull.Value ? "" : "(activated " + Eval("PurchasedDate", "{0:yyyy-MM-dd}") + ")" %>
                     </div>
                 </ItemTemplate>
             </asp:Repeater>

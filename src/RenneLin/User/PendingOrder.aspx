@@ -14,14 +14,26 @@
         To <asp:TextBox ID="ToDate" runat="server" CssClass="date" AutoPostBack="true" OnTextChanged="ToDate_TextChanged" />
         <button type="button" onclick="__doPostBack('DOWNLOAD', ''); setTimeout(function () { theForm.__EVENTTARGET.value = ''; }, 0);">Download</button>
     </p>
-    <table border="1">
+    <table id="orders" border="1">
         <thead>
             <tr><th>#</th><th>Date</th><th>Name</th><th>Email</th><th>Phone</th><th>State</th><th>City</th><th>Pincode</th>
                 <th>Amount</th><th>Address</th><th>UTR</th><th>Payment</th><th>View Order</th><th>Status</th><th>Actions</th></tr>
         </thead>
         <tbody id="RequestList" runat="server"></tbody>
     </table>
+    <div id="orderDetailsModal" class="modal">
+        <div id="orderDetailsContent"></div>
+        <button type="button" onclick="this.parentNode.classList.remove('active')">Close</button>
+    </div>
     <script>
+        // Shows the order's row as a list of its table's headings and values.
+        function showOrderDetailsPopup(id) {
+            var cells = event.target.closest('tr').cells, heads = document.querySelectorAll('#orders th'), html = '<p>Order ' + id + '</p>';
+            for (var i = 1; i < cells.length; i++)
+                if (!cells[i].querySelector('button')) html += '<p><strong>' + heads[i].textContent + ':</strong> ' + cells[i].innerHTML + '</p>';
+            document.getElementById('orderDetailsContent').innerHTML = html;
+            document.getElementById('orderDetailsModal').classList.add('active');
+        }
         // Approve or reject an order through the API, then load the list anew.
         function ProcessAccActivationRequest(status, remark, id) {
             if (window.event) window.event.preventDefault();
