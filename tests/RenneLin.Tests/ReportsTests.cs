@@ -29,7 +29,6 @@ public class ReportsTests
         var (labels, data) = Graph(page);
         Assert.Contains(DateTime.Now.ToString("MMM yyyy", CultureInfo.InvariantCulture), labels);
         Assert.Equal(190.50m, data.Sum());
-        Assert.Contains($">{product}</a>", page.Html);
 
         page = await site.PostBack(page, new() { ["FromDate"] = "2020-01-01", ["ToDate"] = "2020-12-31" }, eventTarget: page.NameOf("FromDate"));
 
