@@ -189,6 +189,7 @@ public class ActivationTests
         var page = await admin.Get("/User/PendingOrder");
         Assert.Contains(utr, page.Html);
         Assert.Contains("function showOrderDetailsPopup(id)", page.Html);
+        Assert.Contains("id=\"orderDetailsModal\"", page.Html);
         Assert.Contains($"href='/User/GetImage?source=PaymentImage&id={order}'", page.Html);
         Assert.Contains($"ProcessAccActivationRequest(\"APPROVED\", null, {order})", page.Html);
 

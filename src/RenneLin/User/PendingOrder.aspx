@@ -26,14 +26,6 @@
         <button type="button" onclick="this.parentNode.classList.remove('active')">Close</button>
     </div>
     <script>
-        // Shows the order's row as a list of its table's headings and values.
-        function showOrderDetailsPopup(id) {
-            var cells = event.target.closest('tr').cells, heads = document.querySelectorAll('#orders th'), html = '<p>Order ' + id + '</p>';
-            for (var i = 1; i < cells.length; i++)
-                if (!cells[i].querySelector('button')) html += '<p><strong>' + heads[i].textContent + ':</strong> ' + cells[i].innerHTML + '</p>';
-            document.getElementById('orderDetailsContent').innerHTML = html;
-            document.getElementById('orderDetailsModal').classList.add('active');
-        }
         // Approve or reject an order through the API, then load the list anew.
         function ProcessAccActivationRequest(status, remark, id) {
             if (window.event) window.event.preventDefault();

@@ -25,17 +25,4 @@
         <div id="orderDetailsContent"></div>
         <button type="button" onclick="this.parentNode.classList.remove('active')">Close</button>
     </div>
-    <script>
-        // Shows the order's row as a list of its table's headings and values.
-        function showOrderDetailsPopup(id) {
-            var cells = event.target.closest('tr').cells, heads = document.querySelectorAll('#orders th'), html = '<p>Order ' + id + '</p>';
-            for (var i = 1; i < cells.length; i++) {
-                var select = cells[i].querySelector('select');
-                if (!cells[i].querySelector('button'))
-                    html += '<p><strong>' + heads[i].textContent + ':</strong> ' + (select ? select.options[select.selectedIndex].text : cells[i].innerHTML) + '</p>';
-            }
-            document.getElementById('orderDetailsContent').innerHTML = html;
-            document.getElementById('orderDetailsModal').classList.add('active');
-        }
-    </script>
 </asp:Content>
