@@ -57,7 +57,7 @@ namespace RenneLin
                         Response.Cookies["UserAccountId"].Expires = DateTime.Now.AddDays(-1);
                         Response.Cookies["Password"].Expires = DateTime.Now.AddDays(-1);
 
-                        Response.Redirect("/User/Dashboard.aspx");
+                        Response.Redirect("/User/Dashboard.aspx", false);
 
                     }
                 }

@@ -1,3 +1,5 @@
+using System.Net;
+
 namespace RenneLin.Tests;
 
 public class SignInTests
@@ -13,6 +15,14 @@ public class SignInTests
         Assert.EndsWith("/User/Dashboard.aspx", page.Url);
         var again = await site.Get("/User/Dashboard");
         Assert.EndsWith("/User/Dashboard", again.Url);
+        // Each fresh sign-in, followed by an action the site refuses, still answers the page with its message.
+        for (int i = 0; i < 20; i++)
+        {
+            site = await Site.SignedIn(loginId, "Member@123");
+            page = await site.PostBack(await site.Get("/User/WithdrawPayment"), new() { ["Amount"] = "0" }, "btnWithdraw");
+            Assert.Equal(HttpStatusCode.OK, page.Status);
+            Assert.Contains("showMessage('error', 'Enter an amount greater than zero.", page.Html);
+        }
     }
 
     [Fact]
