@@ -231,20 +231,22 @@ BEGIN
 END //
 
 -- Level income paid out between two dates; p_SearchCriteria is the page's ' AND <column> ...' fragment on the
--- columns UserName, UserId, Email, PhoneNo and Course (the plan of the member whose purchase paid it, or else
--- that member's latest purchase).
+-- columns UserName, UserId, Email, PhoneNo, Course (the plan of the member whose purchase paid it, or else
+-- that member's latest purchase) and, not shown, StateId, CityId, Pincode, RefBy and RefByPhoneNo (the earner's
+-- referrer).
 CREATE OR REPLACE PROCEDURE pr_GetLevelDistributionDetails(P_Todate DATE, P_FromDate DATE, p_SearchCriteria TEXT,
     P_IsExport INT)
 BEGIN
-    SET @sql = CONCAT('SELECT * FROM (
+    SET @sql = CONCAT('SELECT IncomeDate, UserId, UserName, Email, PhoneNo, LevelName, FromUserId, FromUserName, Course, Amount FROM (
         SELECT DATE_FORMAT(i.IncomeDate, ''%Y-%m-%d'') AS IncomeDate, u.UserId, TRIM(CONCAT(u.FirstName, '' '', u.LastName)) AS UserName,
                u.Email, u.PhoneNo, r.LevelName, f.UserId AS FromUserId, TRIM(CONCAT(f.FirstName, '' '', f.LastName)) AS FromUserName,
                COALESCE(p.ProductName, (SELECT COALESCE(bp.ProductName, bc.Course) FROM tbl_PurchasedCourses pc
                    LEFT JOIN tbl_Products bp ON bp.ProductID = pc.ProductID LEFT JOIN tbl_Courses bc ON bc.CourseId = pc.CourseId
                    WHERE pc.UserAccountId = i.FromUserAccountId ORDER BY pc.PurchasedDate DESC, pc.PurchasedCoursId DESC LIMIT 1)) AS Course,
-               i.Amount
+               i.Amount, u.StateId, u.CityId, u.Pincode, rb.UserId AS RefBy, rb.PhoneNo AS RefByPhoneNo
         FROM tbl_Income i
         JOIN tbl_UserAccount u ON u.UserAccountId = i.UserAccountId
+        LEFT JOIN tbl_UserAccount rb ON rb.UserAccountId = u.RefBy
         LEFT JOIN tbl_LevelIncomeRate r ON r.LevelNo = i.LevelNo
         LEFT JOIN tbl_UserAccount f ON f.UserAccountId = i.FromUserAccountId
         LEFT JOIN tbl_Products p ON p.ProductID = f.ProductId

@@ -3,6 +3,7 @@ using RenneLin.GARNEZOServices;
 using System;
 using System.Web;
 using System.Web.Http;
+using System.Web.Http.WebHost;
 using System.Web.Optimization;
 using System.Web.Routing;
 
@@ -15,6 +16,13 @@ namespace RenneLin
             RouteConfig.RegisterRoutes(RouteTable.Routes);
             GlobalConfiguration.Configure(WebApiConfig.Register);
             BundleConfig.RegisterBundles(BundleTable.Bundles);
+        }
+
+        // Web API requests carry the session too, so that a controller sees who is signed in.
+        protected void Application_PostMapRequestHandler(object sender, EventArgs e)
+        {
+            if (Context.Handler is HttpControllerHandler)
+                Context.Handler = new WebApiConfig.SessionControllerHandler(Request.RequestContext.RouteData);
         }
 
         // The member pages under /User are for signed-in visitors only.

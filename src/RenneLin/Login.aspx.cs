@@ -21,7 +21,7 @@ namespace RenneLin
             }
             catch (Exception ex)
             {
-                ShowMessage("danger", ex.Message.Replace("'", @"\'"));
+                ShowMessage("danger", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void btnLogin_Click(object sender, EventArgs e)
@@ -64,7 +64,7 @@ namespace RenneLin
             }
             catch (Exception ex)
             {
-                ShowMessage("danger", ex.Message);
+                ShowMessage("danger", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
 
@@ -90,7 +90,8 @@ namespace RenneLin
             }
             catch (Exception ex)
             {
-                ShowMessage("danger", ex.Message.Replace("'", @"\'"));
+                ShowMessage("danger", HttpUtility.JavaScriptStringEncode(ex.Message));
+                throw;
             }
         }
 

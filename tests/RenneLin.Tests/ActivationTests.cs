@@ -181,6 +181,7 @@ public class ActivationTests
         Db.Run("INSERT INTO tbl_PreAppTransaction (UserAccountId, Amount, UTRNumber, Remarks) VALUES (@u, 450, @t, 'PRODUCT-PURCHASE')", ("@u", buyer), ("@t", utr));
         int order = Convert.ToInt32(Db.Scalar("SELECT PreAppTransactionId FROM tbl_PreAppTransaction WHERE UTRNumber = @t", ("@t", utr)));
         Db.Run("INSERT INTO tbl_PreAppTransactionDetails (PreAppTransactionId, ProductId, Quantity, Price) VALUES (@o, 9, 3, 150)", ("@o", order));
+        Db.Run("UPDATE tbl_UserAccount SET Address = 'Plot 5 <near temple>' WHERE UserAccountId = @u", ("@u", buyer));
         // Members ask for activation until a request's id reaches the order's: no request may carry the order's id.
         do { var (_, other) = NewMember(); await RequestActivation(await Site.SignedIn(other, Password), "BasicPlan", "OT" + order); }
         while (Convert.ToInt32(Db.Scalar("SELECT MAX(UserAccountPreApproveId) FROM tbl_UserAccountPreApprove")) < order);
@@ -188,6 +189,7 @@ public class ActivationTests
 
         var page = await admin.Get("/User/PendingOrder");
         Assert.Contains(utr, page.Html);
+        Assert.Contains("<td class='nowrap'>Plot 5 &lt;near temple&gt;</td>", page.Html);
         Assert.Contains("function showOrderDetailsPopup(id)", page.Html);
         Assert.Contains("id=\"orderDetailsModal\"", page.Html);
         Assert.Contains($"href='/User/GetImage?source=PaymentImage&id={order}'", page.Html);

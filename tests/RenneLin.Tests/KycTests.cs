@@ -197,7 +197,7 @@ public class KycTests
     [Fact]
     public async Task GetImageServesStoredImagesOfEachSource()
     {
-        var (id, _, _) = NewMember();
+        var (id, _, email) = NewMember();
         string tag = Tag();
         int kycId = AddKyc(id, tag);
         byte[] course = Img(tag, 7), scanner = Img(tag, 8), payment = Img(tag, 9);
@@ -222,5 +222,12 @@ public class KycTests
 
         var miss = await site.Get($"/User/GetImage?source=KYC&doc=selfie&id={kycId}");
         Assert.NotEqual("image/jpeg", miss.ContentType);
+
+        // A member gets the documents and screenshots of their own account only.
+        var owner = await Site.SignedIn(email, "Member@123");
+        Assert.Equal(Img(tag, 0), (await owner.Get($"/User/GetImage?source=KYC&doc=aadharfront&id={kycId}")).Bytes);
+        var stranger = await Site.SignedIn("member@rennelin.local", "Member@123");
+        Assert.NotEqual("image/jpeg", (await stranger.Get($"/User/GetImage?source=KYC&doc=aadharfront&id={kycId}")).ContentType);
+        Assert.NotEqual("image/jpeg", (await stranger.Get($"/User/GetImage?source=PaymentImage&id={paymentId}")).ContentType);
     }
 }

@@ -44,6 +44,14 @@ public class ProductsTests
         Assert.DoesNotContain(name, page.Html);
         Assert.Null(Db.Scalar("SELECT ProductID FROM tbl_Products WHERE ProductID = " + id));
         Assert.False(File.Exists(Path.Combine(ImageFolder, Path.GetFileName(newPath))));
+
+        // A product without a payment scanner opens for editing too.
+        string bare = "Prod " + Unique();
+        NewProduct(bare, 5m);
+        var list = await site.Get("/User/AddProduct");
+        page = await site.PostBack(list, button: RowButton(list, bare, "btnEdit"));
+        Assert.Equal(bare, page.ValueOf(page.NameOf("ProductName")));
+        Assert.Contains("btnModify", page.Html);
     }
 
     [Fact]
@@ -64,7 +72,7 @@ public class ProductsTests
     public async Task AdminAddsModifiesAndDeletesAPaymentScannerServedAsAnImage()
     {
         var site = await Site.SignedIn("admin@rennelin.local", "Admin@123");
-        string name = "Scan " + Unique();
+        string name = "Scan " + Unique(), other = NewScanner();
         var page = await site.PostBack(await site.Get("/User/AddPaymentScanner"),
             new() { ["ScannerName"] = name, ["uxIPIID"] = "shop@upi", ["SelectedScanner"] = Png }, "btnAdd");
         Assert.Contains("New scanner added successfully.", page.Html);
@@ -72,6 +80,9 @@ public class ProductsTests
         string id = Db.Scalar("SELECT PaymentScannerId FROM tbl_PaymentScanner WHERE Name = @n", ("@n", name)).ToString();
         var image = await site.Get("/User/GetImage?source=PaymentScanner&id=" + id);
         Assert.Equal(Convert.FromBase64String(Png), image.Bytes);
+        // Editing another scanner shows that scanner's UPI id.
+        page = await site.PostBack(page, button: RowButton(page, $"id={other}'", "btnEdit"));
+        Assert.Equal("x@upi", page.ValueOf(page.NameOf("uxIPIID")));
 
         page = await site.PostBack(page, button: RowButton(page, name, "btnEdit"));
         Assert.Equal(name, page.ValueOf(page.NameOf("ScannerName")));
@@ -108,6 +119,9 @@ public class ProductsTests
         Assert.Contains("multipart/form-data", page.Html);
 
         string utr = "UTR" + Unique();
+        var refused = await PostWithFile(site, page, new() { ["UTRNumber"] = utr }, "PaymentSS", "Activate", "receipt.pdf");
+        Assert.Contains("showMessage('error', 'Invalid file type.')", refused.Html);
+        Assert.Null(Db.Scalar("SELECT Amount FROM tbl_PreAppTransaction WHERE UTRNumber = @u", ("@u", utr)));
         page = await PostWithFile(site, page, new() { ["UTRNumber"] = utr }, "PaymentSS", "Activate");
         Assert.Contains("Order placed and payment details submitted successfully!", page.Html);
         Assert.Contains("localStorage.clear();", page.Html);
@@ -122,7 +136,9 @@ public class ProductsTests
         var (member, email) = NewMember();
         var (other, _) = NewMember();
         string mine = NewOrder(member, "Dispatched", 310m), theirs = NewOrder(other, "Pending", 20m);
+        Db.Run("UPDATE tbl_UserAccount SET Address = 'Plot 5 <near temple>' WHERE UserAccountId = @m", ("@m", member));
         var page = await (await Site.SignedIn(email, "Member@123")).Get("/User/OrderDetails");
+        Assert.Contains("<td class='nowrap'>Plot 5 &lt;near temple&gt;</td>", page.Html);
         Assert.Matches($"showOrderDetailsPopup\\({mine}\\)'>\\s*View Order\\s*</button>\\s*</ td>\\s*<td><span class='status-badge pending'>Dispatched</span>", page.Html);
         Assert.Contains("310.00", page.Html);
         Assert.DoesNotContain($"showOrderDetailsPopup({theirs})", page.Html);
@@ -150,16 +166,18 @@ public class ProductsTests
         var (member, email) = NewMember();
         string name = "Prod " + Unique();
         int product = NewProduct(name, 80m);
-        Db.Run("INSERT INTO tbl_FranchiseDetails (UserAccountId, ProductId, StockAvailable) VALUES (@m, @p, 3)", ("@m", member), ("@p", product));
+        var (other, _) = NewMember();
+        Db.Run("INSERT INTO tbl_FranchiseDetails (UserAccountId, ProductId, StockAvailable) VALUES (@m, @p, 3), (@o, @p, 5)", ("@m", member), ("@o", other), ("@p", product));
         var site = await Site.SignedIn(email, "Member@123");
         var page = await site.PostBack(await site.Get("/User/FranchisePanel"), button: "btnStock");
         page = await site.PostBack(page, button: RowButton(page, name, "btnIncrease"));
         Assert.Matches("lblQty[^>]*>2</span>", page.Html);
         page = await site.PostBack(page, button: RowButton(page, name, "btnBuyNow"));
-        Assert.Contains("<strong>Total:</strong> ₹160.00", page.Html);
+        Assert.Contains("\\u003cstrong\\u003eTotal:\\u003c/strong\\u003e ₹160.00", page.Html);
         page = await site.PostBack(page, button: "btnConfirmBuy");
         Assert.Contains("Purchase confirmed! Stock updated.", page.Html);
         Assert.Equal(1, Stock(member, product));
+        Assert.Equal(5, Stock(other, product));
 
         page = await site.PostBack(page, button: RowButton(page, name, "btnIncrease"));
         page = await site.PostBack(page, button: RowButton(page, name, "btnBuyNow"));
@@ -185,6 +203,11 @@ public class ProductsTests
         Assert.Contains("Stock transferred successfully!", page.Html);
         Assert.Equal(3, Stock(from, product));
         Assert.Equal(2, Stock(to, product));
+
+        page = await site.PostBack(page, new() { ["txtTransferQty"] = "4" }, "btnSubmitTransfer");
+        Assert.Contains("showMessage('error', 'Not enough stock to transfer.')", page.Html);
+        Assert.Equal(3, Stock(from, product));
+        Assert.Equal(2, Stock(to, product));
     }
 
     private static string Unique() => Guid.NewGuid().ToString("N")[..8];
@@ -196,7 +219,8 @@ public class ProductsTests
         return Regex.Match(row.Value, "name=\"([^\"]*\\$" + buttonId + ")\"").Groups[1].Value;
     }
 
-    private static async Task<Page> PostWithFile(Site site, Page page, Dictionary<string, string> typed, string fileField, string button)
+    private static async Task<Page> PostWithFile(Site site, Page page, Dictionary<string, string> typed, string fileField, string button,
+        string fileName = "pay.png")
     {
         var fields = page.FormFields();
         foreach (var item in typed)
@@ -207,7 +231,7 @@ public class ProductsTests
             content.Add(new StringContent(field.Value), field.Key);
         var file = new ByteArrayContent(Convert.FromBase64String(Png));
         file.Headers.ContentType = new MediaTypeHeaderValue("image/png");
-        content.Add(file, Regex.Match(page.Html, "name=\"([^\"]*\\$" + fileField + ")\"").Groups[1].Value, "pay.png");
+        content.Add(file, Regex.Match(page.Html, "name=\"([^\"]*\\$" + fileField + ")\"").Groups[1].Value, fileName);
         return await Page.From(await site.Http.PostAsync(page.FormAction(), content));
     }
 

@@ -69,6 +69,7 @@ public class ReportsTests
 
         var turnover = Convert.ToDecimal(Db.Scalar("SELECT SUM(Amount) FROM tbl_PurchasedCourses WHERE DATE(PurchasedDate) = '1999-04-17'"));
         Assert.Equal(turnover.ToString("0.00", CultureInfo.InvariantCulture), page.TextOf("uxAllTimeAmt"));
+        Assert.Contains($"Total {product} (Kit) (2)", page.Html);
     }
 
     [Fact]
@@ -104,7 +105,7 @@ public class ReportsTests
         var m = Member();
         var a = Member(m.Id);
         var b = Member(m.Id);
-        var c = Member(a.Id);
+        var c = Member(a.Id, first: "D'Souza");
         var other = Member();
         Db.Run("UPDATE tbl_UserAccount SET IsAccountActivationProcessDone = 1 WHERE UserAccountId = @a", ("@a", a.Id));
         var site = await Site.SignedIn(m.Email, "Member@123");
@@ -116,6 +117,7 @@ public class ReportsTests
         Assert.Matches($"<ul><li class='tree-node'><div class='card' data-value='{m.Id}'", page.Html);
         Assert.Matches($"data-value='{a.Id}'[^<]*><img[^>]*><div class='card-text'><h4>{a.Name}</h4><p>Level 1</p></div></div><ul><li class='tree-node'><div class='card' data-value='{c.Id}'", page.Html);
         Assert.Contains($"<h4>{b.Name}</h4>", page.Html);
+        Assert.Contains($"data-name='{c.Name.Replace("'", "&#39;")}'", page.Html);
         Assert.DoesNotContain(other.Name, page.Html);
     }
 
@@ -195,6 +197,7 @@ public class ReportsTests
         Income(m1.Id, 61.50m, new DateTime(2018, 6, 15), "LEVEL", m2.Id, 1);
         Income(m2.Id, 7.25m, new DateTime(2018, 6, 15), "LEVEL", m1.Id, 3);
         Income(m2.Id, 99m, new DateTime(2018, 6, 15), "ROYALTY");
+        Db.Run("UPDATE tbl_UserAccount SET StateId = 2 WHERE UserAccountId = @u", ("@u", m1.Id));
         var site = await Site.SignedIn(Admin, AdminPassword);
         var page = await site.Get("/User/LevelDistributionDetails");
 
@@ -203,6 +206,11 @@ public class ReportsTests
         Assert.Matches($"<td>{m1.UserId}</td>.*<td>Level 1</td><td>{m2.UserId}</td>.*<td>{combo}</td><td>61.50</td>", page.Html);
         Assert.Matches($"<td>{m2.UserId}</td>.*<td>7.25</td>", page.Html);
         Assert.DoesNotContain("<td>99.00</td>", page.Html);
+
+        var byState = await site.PostBack(page, new() { ["uxcriteria"] = "State" }, eventTarget: page.NameOf("uxcriteria"));
+        byState = await site.PostBack(byState, new() { ["drpState"] = "2" }, eventTarget: byState.NameOf("drpState"));
+        Assert.Contains("<td>61.50</td>", byState.Html);
+        Assert.DoesNotContain("<td>7.25</td>", byState.Html);
 
         page = await site.PostBack(page, new() { ["uxcriteria"] = "Course" }, eventTarget: page.NameOf("uxcriteria"));
         string value = Regex.Match(page.Html, $"<option value=\"(\\d+)\">{combo}</option>").Groups[1].Value;

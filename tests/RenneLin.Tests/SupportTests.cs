@@ -152,6 +152,12 @@ public class SupportTests
             (await http.GetFromJsonAsync<JsonElement[]>("/api/Site_Testimonials")).Cast<JsonElement?>()
                 .FirstOrDefault(c => c.Value.GetProperty("CustomerName").GetString() == name);
 
+        // Only an admin adds, changes or deletes a card.
+        var member = (await Site.SignedIn("member@rennelin.local", "Member@123")).Http;
+        var refused = await new Site().Http.PostAsJsonAsync("/api/Site_Testimonials", new { CustomerName = name, SequenceNo = 3, Base64Card = Png });
+        Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
+        Assert.Null(await Card());
+
         var added = await http.PostAsJsonAsync("/api/Site_Testimonials", new { CustomerName = name, YoutubeURL = "https://youtu.be/a", SequenceNo = 3, Base64Card = Png });
         Assert.Equal("Testimonial card added successfully !", (await added.Content.ReadFromJsonAsync<JsonElement>()).GetProperty("message").GetString());
         var card = (await Card()).Value;
@@ -159,6 +165,9 @@ public class SupportTests
         Assert.StartsWith("/_ServerImages/Testimonial/", firstPath);
         Assert.Equal("3", card.GetProperty("SequenceNo").GetString());
         Assert.Equal(HttpStatusCode.OK, (await http.GetAsync(firstPath)).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await member.PutAsJsonAsync("/api/Site_Testimonials", new { Id = int.Parse(id), CustomerName = "x", Base64Card = Png })).StatusCode);
+        Assert.Equal(HttpStatusCode.Unauthorized, (await member.DeleteAsync("/api/Site_Testimonials/" + id)).StatusCode);
+        Assert.Equal(firstPath, (await Card()).Value.GetProperty("CardPath").GetString());
 
         var changed = await http.PutAsJsonAsync("/api/Site_Testimonials", new { Id = int.Parse(id), CustomerName = name, YoutubeURL = "https://youtu.be/b", SequenceNo = 4, Base64Card = Png });
         Assert.Equal(HttpStatusCode.OK, changed.StatusCode);

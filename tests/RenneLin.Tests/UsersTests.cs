@@ -106,14 +106,18 @@ public class UsersTests
     {
         var m = NewMember();
         var site = await Admin();
-        var view = await Raise(site, await site.Get("/User/UsersDetails"), "uxcriteria", new() { ["uxcriteria"] = "8" });
-        var file = await site.PostBack(view, new() { ["uxSerachCriteriatxt"] = m.Email }, eventTarget: "DOWNLOAD");
+        // By email, and by phone number as the list shows it.
+        foreach (var (criterion, text) in new[] { ("8", m.Email), ("3", m.Phone) })
+        {
+            var view = await Raise(site, await site.Get("/User/UsersDetails"), "uxcriteria", new() { ["uxcriteria"] = criterion });
+            var file = await site.PostBack(view, new() { ["uxSerachCriteriatxt"] = text }, eventTarget: "DOWNLOAD");
 
-        Assert.StartsWith("Registered User Details Report", file.FileName);
-        using var zip = new ZipArchive(new MemoryStream(file.Bytes));
-        string strings = new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd();
-        Assert.Contains(m.Email, strings);
-        Assert.DoesNotContain("member@rennelin.local", strings);
+            Assert.StartsWith("Registered User Details Report", file.FileName);
+            using var zip = new ZipArchive(new MemoryStream(file.Bytes));
+            string strings = new StreamReader(zip.GetEntry("xl/sharedStrings.xml").Open()).ReadToEnd();
+            Assert.Contains(m.Email, strings);
+            Assert.DoesNotContain("member@rennelin.local", strings);
+        }
     }
 
     [Fact]
@@ -124,6 +128,14 @@ public class UsersTests
         var http = new HttpClient(new HttpClientHandler { CookieContainer = site.Cookies, AllowAutoRedirect = false });
         foreach (var page in new[] { "/User/UsersDetails", "/User/UserSearch" })
             Assert.Equal("/User/Dashboard", (await http.GetAsync(Site.BaseUrl + page)).Headers.Location?.OriginalString);
+
+        // A search posted back to the page is turned away too.
+        var form = await (await Admin()).Get("/User/UserSearch");
+        var fields = form.FormFields();
+        fields[form.NameOf("uxSearchtxt")] = m.Email;
+        fields["__EVENTTARGET"] = Target(form, "btnSearch");
+        var post = await http.PostAsync(Site.BaseUrl + "/User/UserSearch", new FormUrlEncodedContent(fields));
+        Assert.Equal("/User/Dashboard", post.Headers.Location?.OriginalString);
     }
 
     [Fact]

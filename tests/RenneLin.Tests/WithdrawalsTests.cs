@@ -130,10 +130,11 @@ public class WithdrawalsTests
     {
         var m = NewMember(1000);
         int id = Request(m, 400);
+        Db.Run("UPDATE tbl_PaymentRequest SET Remark = 'rent <due 5th>' WHERE PaymentRequestId = @r", ("@r", id));
         var site = await Admin();
         var page = await site.Get("/User/WithdrawalRequest");
         Assert.Equal(new[] { m.UserId, "Holder " + m.Tag, m.Phone, "Bank " + m.Tag, "IF" + m.Tag, "AC" + m.Tag,
-            "1000.00", "400.00", "600.00", "20.00", "20.00", "360.00", "test", id.ToString(), "", "Pending" }, Row(page, id)[2..18]);
+            "1000.00", "400.00", "600.00", "20.00", "20.00", "360.00", "rent <due 5th>", id.ToString(), "", "Pending" }, Row(page, id)[2..18]);
 
         var later = await site.PostBack(page, new() { ["FromDate"] = "2099-01-01", ["ToDate"] = "2099-01-31" }, eventTarget: "ctl00$Body$FromDate");
         Assert.Null(Row(later, id));

@@ -1,5 +1,7 @@
 using System.Web.Http;
+using System.Web.Http.WebHost;
 using System.Web.Routing;
+using System.Web.SessionState;
 
 namespace RenneLin.App_Start
 {
@@ -13,6 +15,14 @@ namespace RenneLin.App_Start
                 routeTemplate: "api/{controller}/{id}",
                 defaults: new { id = RouteParameter.Optional }
             );
+        }
+
+        // The API's handler, asking for the session.
+        public class SessionControllerHandler : HttpControllerHandler, IRequiresSessionState
+        {
+            public SessionControllerHandler(RouteData routeData) : base(routeData)
+            {
+            }
         }
     }
 }

@@ -60,6 +60,8 @@ namespace RenneLin.Controllers
         [HttpPost]
         public IHttpActionResult Post([FromBody] TestimonialCardModel model)
         {
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser()?.Role != "ADMIN")
+                return Unauthorized();
             try
             {
                 string query = $@"insert into tbl_TestimonialCard (CardPath, YoutubeURL, CustomerName, SequenceNo)
@@ -78,6 +80,8 @@ namespace RenneLin.Controllers
         [HttpPut]
         public IHttpActionResult Put([FromBody] TestimonialCardModel model)
         {
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser()?.Role != "ADMIN")
+                return Unauthorized();
             try
             {
                 string query = $@"
@@ -105,6 +109,8 @@ namespace RenneLin.Controllers
         [Route("{id:int}")]
         public IHttpActionResult Delete(int id)
         {
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser()?.Role != "ADMIN")
+                return Unauthorized();
             try
             {
                 string query = $@"

@@ -57,13 +57,15 @@ namespace RenneLin.GARNEZOServices
             });
         }
 
-        public DataSet Execute(string sql)
+        public DataSet Execute(string sql, Dictionary<string, object> parameters = null)
         {
             return Run(() =>
             {
                 using (SqlConnection con = new SqlConnection(connectionString))
                 using (SqlDataAdapter da = new SqlDataAdapter(sql, con))
                 {
+                    foreach (var item in parameters ?? new Dictionary<string, object>())
+                        da.SelectCommand.Parameters.AddWithValue(item.Key, item.Value ?? DBNull.Value);
                     DataSet ds = new DataSet();
                     da.Fill(ds);
                     return ds;

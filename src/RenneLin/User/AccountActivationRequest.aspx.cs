@@ -19,6 +19,7 @@ namespace RenneLin.User
         /// </summary>
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -275,6 +276,7 @@ namespace RenneLin.User
                     Credentials = new System.Net.NetworkCredential(fromAddress.Address, "YOUR_SMTP_APP_PASSWORD")
                 };
 
+                using (smtp)
                 using (var mail = new MailMessage(fromAddress, toAddress))
                 {
                     mail.Subject = subject;

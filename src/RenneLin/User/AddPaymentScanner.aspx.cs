@@ -10,6 +10,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -57,6 +58,7 @@ namespace RenneLin.User
                         if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                         {
                             ScannerName.Text = ds.Tables[0].Rows[0]["Name"].ToString();
+                            uxIPIID.Text = ds.Tables[0].Rows[0]["UPIID"].ToString();
                             // The stored image comes back as bytes and is placed in the hidden
                             // field as Base64, so a Modify with no new upload still sends the
                             // existing image.

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Web;
 using System.Web.UI;
 
 namespace RenneLin.User
@@ -21,7 +22,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         private void LoadPaymentScanner()
@@ -39,7 +40,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void IsComboProduct_CheckedChanged(object sender, EventArgs e)
@@ -49,7 +50,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void btnAdd_Click(object sender, EventArgs e)
@@ -112,7 +113,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void btnModify_Click(object sender, EventArgs e)
@@ -199,7 +200,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void btnCancel_Click(object sender, EventArgs e)
@@ -210,7 +211,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         private void ClearAll()
@@ -249,7 +250,7 @@ namespace RenneLin.User
                             Price.Text = Convert.ToDecimal(dsProduct.Tables[0].Rows[0]["Price"]).ToString("0.00");
                             SrNo.Text = dsProduct.Tables[0].Rows[0]["SrNo"].ToString();
                             physicalImagePath = Server.MapPath(dsProduct.Tables[0].Rows[0]["ImagePath"].ToString());
-                            uxPaymentScanner.SelectedValue = Convert.ToInt32(dsProduct.Tables[0].Rows[0]["PaymentScannerId"]).ToString();
+                            uxPaymentScanner.SelectedIndex = uxPaymentScanner.Items.IndexOf(uxPaymentScanner.Items.FindByValue(dsProduct.Tables[0].Rows[0]["PaymentScannerId"].ToString()));
 
                             if (File.Exists(physicalImagePath))
                             {
@@ -315,7 +316,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         private void ShowMessage(string type, string msg)

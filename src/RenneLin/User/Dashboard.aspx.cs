@@ -42,6 +42,13 @@ namespace RenneLin.User
             }
             else
             {
+                // The admin's product counters are added to the page on each request.
+                if (AuthenticationHelper.CurrentUser().Role == "ADMIN")
+                {
+                    DisplayCount();
+                    OtherDtls.SetActiveView(ForAdmin);
+                }
+
                 string refreshTarget = Request[postEventSourceID];
                 string refreshArg = Request[postEventArgumentID];
 
@@ -196,7 +203,7 @@ namespace RenneLin.User
                 OtherDtls.SetActiveView(ForUser);
 
                 DataAccess d = new DataAccess();
-                // Two result sets: total purchases and today's purchases per product
+                // Two result sets, each in product order: total purchases and today's purchases per product
                 var ds = d.Execute(@"
                                                  
 
@@ -204,11 +211,13 @@ namespace RenneLin.User
                 FROM tbl_Products a
                 LEFT JOIN tbl_PurchasedCourses b ON b.ProductID = a.ProductID
                 GROUP BY a.ProductName, a.ProductID,Description
+                ORDER BY a.ProductID
 
                 SELECT CONCAT('Today''s ', a.ProductName,' (',Description, ') (', CONVERT(VARCHAR(10), COUNT(b.ProductID)), ')') AS Caption
                 FROM tbl_Products a
                 LEFT JOIN tbl_PurchasedCourses b ON b.ProductID = a.ProductID AND CONVERT(DATE, b.PurchasedDate) = CONVERT(DATE, GETDATE())
                 GROUP BY a.ProductName, a.ProductID,Description
+                ORDER BY a.ProductID
             ");
 
                 // Check if the result is not null and contains data
@@ -327,7 +336,6 @@ namespace RenneLin.User
             catch (Exception ex)
             {
                 Alert(ex.Message.Replace("'", "\\'"));
-                throw;
             }
         }
 

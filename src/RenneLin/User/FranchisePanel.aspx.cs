@@ -127,7 +127,7 @@ namespace RenneLin.User
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                        ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
                     }
                 }
             }
@@ -162,7 +162,7 @@ namespace RenneLin.User
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                        ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
                     }
                 }
             }
@@ -193,7 +193,7 @@ namespace RenneLin.User
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                        ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
                     }
                 }
             }
@@ -215,6 +215,12 @@ namespace RenneLin.User
             using (SqlConnection conn = new SqlConnection(connString))
             {
                 string transferQuery = @"
+                    -- Only a sender holding enough stock transfers
+                    IF EXISTS (
+                        SELECT 1 FROM tbl_FranchiseDetails 
+                        WHERE UserAccountId = @FromUserId AND ProductId = @ProductId AND StockAvailable >= @Quantity
+                    )
+                    BEGIN
                     UPDATE tbl_FranchiseDetails 
                     SET StockAvailable = StockAvailable - @Quantity 
                     WHERE UserAccountId = @FromUserId AND ProductId = @ProductId;
@@ -233,6 +239,7 @@ namespace RenneLin.User
                     BEGIN
                         INSERT INTO tbl_FranchiseDetails (UserAccountId, PreAppTransactionId, ProductId, StockAvailable)
                         VALUES (@ToUserId, 0, @ProductId, @Quantity);
+                    END
                     END";
 
                 using (SqlCommand cmd = new SqlCommand(transferQuery, conn))
@@ -246,11 +253,16 @@ namespace RenneLin.User
                     {
                         conn.Open();
                         int rows = cmd.ExecuteNonQuery();
+                        if (rows <= 0)
+                        {
+                            ShowMessage("error", "Not enough stock to transfer.");
+                            return;
+                        }
                         ShowMessage("success", "Stock transferred successfully!");
                     }
                     catch (Exception ex)
                     {
-                        ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                        ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
                     }
                 }
             }
@@ -264,10 +276,11 @@ namespace RenneLin.User
 
             using (SqlConnection conn = new SqlConnection(connString))
             {
-                string query = "UPDATE tbl_FranchiseDetails SET StockAvailable = StockAvailable - @Quantity WHERE ProductId = @ProductId AND StockAvailable >= @Quantity";
+                string query = "UPDATE tbl_FranchiseDetails SET StockAvailable = StockAvailable - @Quantity WHERE UserAccountId = @UserAccountId AND ProductId = @ProductId AND @Quantity > 0 AND StockAvailable >= @Quantity";
 
                 using (SqlCommand cmd = new SqlCommand(query, conn))
                 {
+                    cmd.Parameters.AddWithValue("@UserAccountId", AuthenticationHelper.CurrentUser().UserAccountId);
                     cmd.Parameters.AddWithValue("@ProductId", productId);
                     cmd.Parameters.AddWithValue("@Quantity", qty);
 
@@ -320,7 +333,7 @@ namespace RenneLin.User
                 hfSelectedQuantity.Value = row["Quantity"].ToString();
 
                 string detailsHtml = $@"
-            <p><strong>Product:</strong> {productName}</p>
+            <p><strong>Product:</strong> {HttpUtility.HtmlEncode(productName)}</p>
             <p><strong>Quantity:</strong> {quantity}</p>
             <p><strong>Price:</strong> ₹{price}</p>
             <p><strong>Available Stock:</strong> {totalstock}</p>
@@ -328,7 +341,7 @@ namespace RenneLin.User
         ";
 
                 ScriptManager.RegisterStartupScript(this, this.GetType(), "ShowPopup", $@"
-            document.getElementById('orderDetailsContent').innerHTML = `{detailsHtml}`;
+            document.getElementById('orderDetailsContent').innerHTML = '{HttpUtility.JavaScriptStringEncode(detailsHtml)}';
             document.getElementById('orderDetailsModal').style.display = 'block';
         ", true);
 

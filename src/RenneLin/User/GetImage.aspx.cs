@@ -66,8 +66,15 @@ namespace RenneLin.User
 
                 if (!string.IsNullOrEmpty(sql))
                 {
+                    // A member sees only the KYC documents and payment screenshots of their own account.
+                    UserDetails user = AuthenticationHelper.CurrentUser();
+                    if ((Request.QueryString["source"] == "KYC" || Request.QueryString["source"] == "PaymentImage") && user.Role != "ADMIN")
+                    {
+                        sql += " AND UserAccountId = @UserAccountId";
+                    }
+
                     DataAccess dac = new DataAccess();
-                    var ds = dac.Execute(sql);
+                    var ds = dac.Execute(sql, new System.Collections.Generic.Dictionary<string, object> { { "@UserAccountId", user.UserAccountId } });
                     if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
                         var dbVal = ds.Tables[0].Rows[0]["Img"];

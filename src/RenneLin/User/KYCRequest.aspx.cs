@@ -18,6 +18,7 @@ namespace RenneLin.User
         /// </summary>
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -205,7 +206,7 @@ namespace RenneLin.User
             HttpContext.Current.Response.Clear();
             HttpContext.Current.Response.Buffer = true;
             HttpContext.Current.Response.ContentType = "application/vnd.ms-excel";
-            HttpContext.Current.Response.AddHeader("content-disposition", "attachment;filename=" + filename + ".xls");
+            HttpContext.Current.Response.AddHeader("content-disposition", "attachment;filename=\"" + filename + ".xls\"");
             HttpContext.Current.Response.Charset = "";
             HttpContext.Current.Response.ContentEncoding = Encoding.UTF8;
 

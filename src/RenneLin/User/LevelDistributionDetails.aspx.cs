@@ -12,6 +12,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -79,6 +80,8 @@ namespace RenneLin.User
                     ToDate.Text = DateTime.Now.ToString("yyyy-MM-dd");
                     DisplayDetails();
                     loadCourses();
+                    loadState();
+                    loadCity();
                 }
                 else
                 {
@@ -124,6 +127,27 @@ namespace RenneLin.User
                         {
                             dictionary.Add("@p_SearchCriteria", $" AND Course LIKE '%{drpCourses.SelectedItem.ToString().Replace("'", "''")}%'");
                         }
+                        break;
+                    case "State":
+                        if (drpState.SelectedValue != "")
+                        {
+                            dictionary.Add("@p_SearchCriteria", $" AND StateId = '{drpState.SelectedValue.Replace("'", "''")}'");
+                        }
+                        break;
+                    case "City":
+                        if (drpCity.SelectedValue != "")
+                        {
+                            dictionary.Add("@p_SearchCriteria", $" AND CityId = '{drpCity.SelectedValue.Replace("'", "''")}'");
+                        }
+                        break;
+                    case "Pincode":
+                        dictionary.Add("@p_SearchCriteria", $" AND Pincode = '{uxSerachCriteria.Text.Replace("'", "''")}'");
+                        break;
+                    case "RefBy":
+                        dictionary.Add("@p_SearchCriteria", $" AND RefBy = '{uxSerachCriteria.Text.Replace("'", "''")}'");
+                        break;
+                    case "RefByPhoneNo":
+                        dictionary.Add("@p_SearchCriteria", $" AND RefByPhoneNo = '{uxSerachCriteria.Text.Replace("'", "''")}'");
                         break;
                     default:
                         dictionary.Add("@p_SearchCriteria", null);
@@ -201,7 +225,7 @@ namespace RenneLin.User
         {
             try
             {
-                loadState();
+                DisplayDetails();
             }
             catch (Exception ex)
             {
@@ -212,7 +236,7 @@ namespace RenneLin.User
         {
             try
             {
-                loadCity();
+                DisplayDetails();
             }
             catch (Exception ex)
             {

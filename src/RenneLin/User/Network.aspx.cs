@@ -86,15 +86,15 @@ namespace RenneLin.User
         private string BuildNodeHtml(DataRow row, DataTable table)
         {
             int userId = Convert.ToInt32(row["UserAccountId"]);
-            string fullName = row["FullName"].ToString();
-            string level = row["UserLevel"].ToString();
+            string fullName = HttpUtility.HtmlEncode(row["FullName"].ToString());
+            string level = HttpUtility.HtmlEncode(row["UserLevel"].ToString());
 
             string li = "<li class='tree-node'>";
 
-            string imagePath = row["ProfileImg"] != DBNull.Value &&
+            string imagePath = HttpUtility.HtmlEncode(row["ProfileImg"] != DBNull.Value &&
                                !string.IsNullOrWhiteSpace(row["ProfileImg"].ToString())
                                    ? ResolveUrl(row["ProfileImg"].ToString())
-                                   : "../../Static/User/Images/profile-picture.png";
+                                   : "../../Static/User/Images/profile-picture.png");
 
             li += $"<div class='card' " +
                     $"data-value='{userId}' " +

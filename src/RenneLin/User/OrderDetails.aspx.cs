@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -12,6 +13,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role == "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -85,11 +87,11 @@ namespace RenneLin.User
                         <tr>
                             <td>{srNo}</td>
                             <td class='nowrap'>{dr["TransactionDate"]}</td>
-                            <td>{dr["Name"]}</td>
-                            <td>{dr["Email"]}</td>
-                            <td>{dr["PhoneNo"]}</td>
-                            <td>{dr["Pincode"]}</td>
-                            <td class='nowrap'>{dr["Address"]}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Name"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Email"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["PhoneNo"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Pincode"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(dr["Address"])}</td>
                             <td>{Convert.ToDecimal(dr["Amount"]).ToString("0.00")}</td>
                             <td>
                                 <button type='button' class='btn btn-info btn-sm' onclick='showOrderDetailsPopup({dr["PreAppTransactionId"]})'>

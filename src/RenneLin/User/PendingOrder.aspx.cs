@@ -13,6 +13,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (RenneLin.GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -89,15 +90,15 @@ namespace RenneLin.User
                         <tr>
                             <td>{srNo}</td>
                             <td class='nowrap'>{dr["TransactionDate"]}</td>
-                            <td>{dr["Name"]}</td>
-                            <td>{dr["Email"]}</td>
-                            <td>{dr["PhoneNo"]}</td>
-                            <td>{dr["State"]}</td>
-                            <td>{dr["City"]}</td>
-                            <td>{dr["Pincode"]}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Name"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Email"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["PhoneNo"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["State"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["City"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["Pincode"])}</td>
                             <td>{Convert.ToDecimal(dr["Amount"]).ToString("0.00")}</td>
-                            <td class='nowrap'>{dr["Address"]}</td>
-                            <td>{dr["UTRNumber"]}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(dr["Address"])}</td>
+                            <td>{HttpUtility.HtmlEncode(dr["UTRNumber"])}</td>
                             <td class='text-center'><a class='btn btn-outline sm' target=""_blank"" href='/User/GetImage?source=PaymentImage&id={dr["PreAppTransactionId"]}'>View</a></td>
                             <td>
                                 <button type='button' class='btn btn-info btn-sm' onclick='showOrderDetailsPopup({dr["PreAppTransactionId"]})'>
@@ -181,7 +182,7 @@ namespace RenneLin.User
             HttpContext.Current.Response.Clear();
             HttpContext.Current.Response.Buffer = true;
             HttpContext.Current.Response.ContentType = "application/vnd.ms-excel";
-            HttpContext.Current.Response.AddHeader("content-disposition", "attachment;filename=" + filename + ".xls");
+            HttpContext.Current.Response.AddHeader("content-disposition", "attachment;filename=\"" + filename + ".xls\"");
             HttpContext.Current.Response.Charset = "";
             HttpContext.Current.Response.ContentEncoding = System.Text.Encoding.UTF8;
 

@@ -11,6 +11,7 @@ namespace RenneLin.User
         public string PageHeading = string.Empty;
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (GARNEZOServices.AuthenticationHelper.CurrentUser() == null)
             {
                 Response.Redirect("/User/Dashboard");

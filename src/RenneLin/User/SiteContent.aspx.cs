@@ -9,6 +9,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");

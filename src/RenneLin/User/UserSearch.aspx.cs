@@ -15,13 +15,13 @@ namespace RenneLin.User
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
+            {
+                Response.Redirect("/User/Dashboard");
+            }
+
             if (!IsPostBack)
             {
-                if (GARNEZOServices.AuthenticationHelper.CurrentUser().Role != "ADMIN")
-                {
-                    Response.Redirect("/User/Dashboard");
-                }
-
                 BindState();
                 loadCourses();
                 uxMV.SetActiveView(uxSearchUser);
@@ -255,6 +255,7 @@ namespace RenneLin.User
             {
                 ShowMessage("success", "User Added Successfully.");
             }
+            ViewState["Save"] = null;
         }
 
         protected void uxUserDetails_CheckedChanged(object sender, EventArgs e)

@@ -16,6 +16,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -206,10 +207,7 @@ namespace RenneLin.User
                 {
                     ViewCriteria.ActiveViewIndex = -1;
                 }
-                if (!uxCoursevw.EnableViewState)
-                {
-                    LoadUserList();
-                }
+                LoadUserList();
             }
             catch (Exception ex)
             {
@@ -340,8 +338,17 @@ namespace RenneLin.User
                     case "1":
                         param.Add("@p_SearchCriteria", "AND UserId LIKE '%" + searchText + "%'");
                         break;
+                    case "3":
+                        param.Add("@p_SearchCriteria", "AND PhoneNo LIKE '%" + searchText + "%'");
+                        break;
                     case "4":
                         param.Add("@p_SearchCriteria", "AND Pincode LIKE '%" + searchText + "%'");
+                        break;
+                    case "7":
+                        if (uxCourse.SelectedValue != "")
+                        {
+                            param.Add("@p_SearchCriteria", "AND Productid = " + uxCourse.SelectedValue);
+                        }
                         break;
                     case "8":
                         param.Add("@p_SearchCriteria", "AND Email LIKE '%" + searchText + "%'");

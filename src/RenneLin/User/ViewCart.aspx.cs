@@ -61,7 +61,12 @@ namespace RenneLin.User
                 }
 
                 // ✅ Unique File Name
-                string fileExtension = System.IO.Path.GetExtension(PaymentSS.FileName);
+                string fileExtension = System.IO.Path.GetExtension(PaymentSS.FileName).ToLower();
+                if (fileExtension != ".jpg" && fileExtension != ".jpeg" && fileExtension != ".png" && fileExtension != ".gif")
+                {
+                    ShowMessage("error", "Invalid file type.");
+                    return;
+                }
                 string fileName = "Payment_" + Guid.NewGuid().ToString("N") + fileExtension;
 
                 // ✅ Folder Path

@@ -12,7 +12,7 @@ namespace RenneLin.User
     {
         protected override void OnInit(EventArgs e)
         {
-
+            base.OnInit(e);
         }
 
         protected void Page_Load(object sender, EventArgs e)

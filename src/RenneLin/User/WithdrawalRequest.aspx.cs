@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;
+using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -14,6 +15,7 @@ namespace RenneLin.User
 
         protected override void OnInit(EventArgs e)
         {
+            base.OnInit(e);
             if (AuthenticationHelper.CurrentUser().Role != "ADMIN")
             {
                 Response.Redirect("/User/Dashboard");
@@ -40,7 +42,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
 
@@ -200,19 +202,19 @@ namespace RenneLin.User
                         <tr>
                             <td class='nowrap'>{count}</td>
                            <td class='nowrap'>{row["RequestDate"]}</td>
-                            <td class='nowrap'>{row["UserId"]}</td>
-                            <td class='nowrap'>{row["NameAsPerBankPassbook"]}</td>
-                            <td class='nowrap'>{row["PhoneNo"]}</td>
-                            <td class='nowrap'>{row["BankName"]}</td>
-                            <td class='nowrap'>{row["IFSCCode"]}</td>
-                            <td class='nowrap'>{row["AccountNo"]}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["UserId"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["NameAsPerBankPassbook"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["PhoneNo"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["BankName"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["IFSCCode"])}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["AccountNo"])}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["OpeningBalance"]).ToString("0.00")}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["DebitAmount"]).ToString("0.00")}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["ClosingBalance"]).ToString("0.00")}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["ServiceCharge"]).ToString("0.00")}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["TDS"]).ToString("0.00")}</td>
                             <td class='nowrap'>{Convert.ToDecimal(row["CreditedAmount"]).ToString("0.00")}</td>
-                            <td class='nowrap'>{row["Remark"]}</td>
+                            <td class='nowrap'>{HttpUtility.HtmlEncode(row["Remark"])}</td>
                             <td class='nowrap'>{row["PaymentRequestId"]}</td>
                             <td class='nowrap' id='responseDate-{row["PaymentRequestId"]}'>{row["ResponseDate"]}</td>
                             <td class='nowrap'><span class='status-badge {status}' id='status-{row["PaymentRequestId"]}'>{canceltext}</span></td>                   
@@ -366,7 +368,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
 
@@ -378,7 +380,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
 
@@ -398,7 +400,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void ToDate_TextChanged(object sender, EventArgs e)
@@ -409,7 +411,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
         protected void uxstatus_SelectedIndexChanged(object sender, EventArgs e)
@@ -420,7 +422,7 @@ namespace RenneLin.User
             }
             catch (Exception ex)
             {
-                ShowMessage("error", ex.Message.Replace("'", "\\'"));
+                ShowMessage("error", HttpUtility.JavaScriptStringEncode(ex.Message));
             }
         }
     }

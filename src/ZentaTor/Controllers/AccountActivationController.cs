@@ -37,7 +37,9 @@ namespace ZentaTor.Controllers
                 outEmail = Convert.ToString(parameters["@OutEmailForInvoice"]); status = Convert.ToInt32(parameters["@STATUS"]); outname = Convert.ToString(parameters["@Name"]);
                 if( outEmail !="" && status!=0)
                 {
-                    SendInvoiceNdEmail(outEmail, status, outname,id);
+                    IHttpActionResult sent = SendInvoiceNdEmail(outEmail, status, outname,id);
+                    if (sent is System.Web.Http.Results.ExceptionResult)
+                        return sent;
 
                 }
                 return Ok("Account activation status updated successfully.");
@@ -98,6 +100,7 @@ namespace ZentaTor.Controllers
                     Body = body,
                     IsBodyHtml = false
                 };
+                using (smtp)
                 using (mail)
                 {
                     if (status == 1 && id != 0)
@@ -139,7 +142,7 @@ namespace ZentaTor.Controllers
         {
             Document doc = new Document(PageSize.A4, 25, 25, 30, 30);
             MemoryStream ms = new MemoryStream();
-            PdfWriter.GetInstance(doc, ms);
+            PdfWriter.GetInstance(doc, ms).CloseStream = false;
             doc.Open();
 
             // Title

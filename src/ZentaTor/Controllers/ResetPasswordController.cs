@@ -37,6 +37,10 @@ namespace ZentaTor.Controllers
                         return BadRequest("Current password is incorrect.");
                     }
                 }
+                else
+                {
+                    return BadRequest("Invalid user account.");
+                }
                 Dictionary<string, object> par = new Dictionary<string, object>
                  {
                    { "@p_Source", "Frd" },

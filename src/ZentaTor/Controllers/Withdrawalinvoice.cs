@@ -38,6 +38,12 @@ namespace ZentaTor.Controllers
                     SendInvoiceNdEmail(ds, status,id);
 
                 }
+                else
+                {
+                    context.Response.StatusCode = 404;
+                    context.Response.Write("{\"error\": \"Payment request not found\"}");
+                    return;
+                }
                 context.Response.Write("{\"message\": \"Invoice Send successfully\"}");
 
             }
@@ -97,6 +103,7 @@ namespace ZentaTor.Controllers
                     Body = body,
                     IsBodyHtml = false
                 };
+                using (smtp)
                 using (mail)
                 {
                     if (status == 1 && id != 0)
