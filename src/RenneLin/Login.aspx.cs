@@ -21,7 +21,7 @@ namespace RenneLin
             }
             catch (Exception ex)
             {
-                ShowMessage("danger", HttpUtility.JavaScriptStringEncode(ex.Message));
+                ShowMessage("danger", ex.Message.Replace("'", @"\'"));
             }
         }
         protected void btnLogin_Click(object sender, EventArgs e)
@@ -90,7 +90,7 @@ namespace RenneLin
             }
             catch (Exception ex)
             {
-                ShowMessage("danger", HttpUtility.JavaScriptStringEncode(ex.Message));
+                ShowMessage("danger", ex.Message.Replace("'", @"\'"));
                 throw;
             }
         }

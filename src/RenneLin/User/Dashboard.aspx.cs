@@ -203,7 +203,7 @@ namespace RenneLin.User
                 OtherDtls.SetActiveView(ForUser);
 
                 DataAccess d = new DataAccess();
-                // Two result sets, each in product order: total purchases and today's purchases per product
+                // Two result sets: total purchases and today's purchases per product
                 var ds = d.Execute(@"
                                                  
 

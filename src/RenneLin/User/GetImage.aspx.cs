@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.HtmlControls;
@@ -74,7 +75,7 @@ namespace RenneLin.User
                     }
 
                     DataAccess dac = new DataAccess();
-                    var ds = dac.Execute(sql, new System.Collections.Generic.Dictionary<string, object> { { "@UserAccountId", user.UserAccountId } });
+                    var ds = dac.Execute(sql, new Dictionary<string, object> { { "@UserAccountId", user.UserAccountId } });
                     if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
                         var dbVal = ds.Tables[0].Rows[0]["Img"];
