@@ -20,7 +20,7 @@ namespace ZentaTor.Controllers
                 RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
                 dataAccess.ExecuteSP("pr_Notification", parameters);
 
-                return Ok(new b<string>("Notification mark as read."));
+                return Ok(new { message = "Notification mark as read." });
             }
             catch (Exception ex)
             {
@@ -40,7 +40,7 @@ namespace ZentaTor.Controllers
                 RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
                 dataAccess.ExecuteSP("pr_Notification", parameters);
 
-                return Ok(new b<string>("Notification deleted successfully."));
+                return Ok(new { message = "Notification deleted successfully." });
             }
             catch (Exception ex)
             {

@@ -49,7 +49,7 @@ namespace ZentaTor.Controllers
                 };
                 dataAccess = new RenneLin.GARNEZOServices.DataAccess();
                 dataAccess.ExecuteSP("pr_UserAccount", par);
-                return Ok(new b<string>("Password Changed Succesfully"));
+                return Ok(new { message = "Password Changed Succesfully" });
 
             }
             catch (Exception ex)

@@ -26,7 +26,7 @@ namespace ZentaTor.Controllers
                 };
                 RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
                 dataAccess.ExecuteSP("pr_UsersDetails", param);
-                return Ok(new b<string>("User Account's status updated successfully."));
+                return Ok(new { message = "User Account's status updated successfully." });
             }
             catch (Exception e)
             {
@@ -76,10 +76,10 @@ namespace ZentaTor.Controllers
                     string savePath = HostingEnvironment.MapPath(parameters["@p_ProfileImgFullPath"].ToString());
                     File.WriteAllBytes(savePath, model.Base64ProfileImg);
 
-                    return Ok(new b<string>("User profile image updated successfully."));
+                    return Ok(new { message = "User profile image updated successfully." });
                 }
 
-                return Content(HttpStatusCode.BadRequest, new b<string>("Something went wrong, please try again."));
+                return Content(HttpStatusCode.BadRequest, new { message = "Something went wrong, please try again." });
             }
             catch (Exception ex)
             {
