@@ -18,21 +18,21 @@ namespace ZentaTor.Controllers
                 string currentPassword = model.CurrentPassword;
                 string newPassword = model.Password;
                 string userId = model.UserAccountid;
-                string s = "";
-                string p_BankDetailsId="";
+                string sql = "";
+                string storedPassword = "";
                 long accountId;
                 if (!long.TryParse(userId, out accountId))
                 {
                     return BadRequest("Invalid user account.");
                 }
-                s = "select Password from tbl_userAccount where UserAccountId = " + accountId;
+                sql = "select Password from tbl_userAccount where UserAccountId = " + accountId;
                 RenneLin.GARNEZOServices.DataAccess dataAccess = new RenneLin.GARNEZOServices.DataAccess();
 
-                DataSet ds = dataAccess.Execute(s);
+                DataSet ds = dataAccess.Execute(sql);
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    p_BankDetailsId = ds.Tables[0].Rows[0]["Password"].ToString();
-                    if (RenneLin.GARNEZOServices.PasswordHelper.decrypt(p_BankDetailsId) != currentPassword)
+                    storedPassword = ds.Tables[0].Rows[0]["Password"].ToString();
+                    if (RenneLin.GARNEZOServices.PasswordHelper.decrypt(storedPassword) != currentPassword)
                     {
                         return BadRequest("Current password is incorrect.");
                     }
