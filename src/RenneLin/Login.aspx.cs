@@ -30,7 +30,6 @@ namespace RenneLin
             {
                 if (Page.IsValid)
                 {
-                    string UserPassword = PasswordHelper.encrypt(LoginPassword.Text);
                     Dictionary<string, object> dict = new Dictionary<string, object>()
                         {
                             { "@p_Source", "LOGIN" },

@@ -50,7 +50,6 @@ namespace RenneLin.User
                 }
 
                 string refreshTarget = Request[postEventSourceID];
-                string refreshArg = Request[postEventArgumentID];
 
                 if (refreshTarget == "DOWNLOAD")
                 {

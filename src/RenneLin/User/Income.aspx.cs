@@ -10,7 +10,7 @@ namespace RenneLin.User
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!this.Page.IsPostBack)
+            if (!IsPostBack)
             {
                 DetailsLoad();
                 RecentTransactions();
@@ -28,8 +28,8 @@ namespace RenneLin.User
                     { "@p_UserAccountId", AuthenticationHelper.CurrentUser().UserAccountId }
                 };
 
-                DataAccess value = new DataAccess();
-                DataSet value2 = value.ExecuteSP("pr_GetIncomeDetails", dictParam);
+                DataAccess dataAccess = new DataAccess();
+                dataAccess.ExecuteSP("pr_GetIncomeDetails", dictParam);
             }
             catch (Exception ex)
             {
@@ -46,8 +46,8 @@ namespace RenneLin.User
                     { "@p_UserAccountId", AuthenticationHelper.CurrentUser().UserAccountId }
                 };
 
-                DataAccess value = new DataAccess();
-                DataSet value2 = value.ExecuteSP("pr_GetIncomeDetails", dictParam);
+                DataAccess dataAccess = new DataAccess();
+                dataAccess.ExecuteSP("pr_GetIncomeDetails", dictParam);
             }
             catch (Exception ex)
             {
@@ -65,36 +65,36 @@ namespace RenneLin.User
                     { "@p_mode", 1 }
                 };
 
-                DataAccess value = new DataAccess();
-                DataSet value2 = value.ExecuteSP("pr_GetIncomeDetails", dictParam);
+                DataAccess dataAccess = new DataAccess();
+                DataSet ds = dataAccess.ExecuteSP("pr_GetIncomeDetails", dictParam);
 
-                uxLevelAmt.Text = value2.Tables[1].Rows[0]["LEVEL"].ToString();
-                uxLeveldate.Text = value2.Tables[1].Rows[0]["LEVELDATE"].ToString();
+                uxLevelAmt.Text = ds.Tables[1].Rows[0]["LEVEL"].ToString();
+                uxLeveldate.Text = ds.Tables[1].Rows[0]["LEVELDATE"].ToString();
 
-                uxRoyaltyTxt.Text = value2.Tables[1].Rows[0]["ROYALTY"].ToString();
-                uxRoyaltydate.Text = value2.Tables[1].Rows[0]["ROYALTYLastDATE"].ToString();
+                uxRoyaltyTxt.Text = ds.Tables[1].Rows[0]["ROYALTY"].ToString();
+                uxRoyaltydate.Text = ds.Tables[1].Rows[0]["ROYALTYLastDATE"].ToString();
 
-                uxCarAmtTxt.Text = value2.Tables[1].Rows[0]["CARFUND"].ToString();
-                uxCardate.Text = value2.Tables[1].Rows[0]["CARLASTDATE"].ToString();
+                uxCarAmtTxt.Text = ds.Tables[1].Rows[0]["CARFUND"].ToString();
+                uxCardate.Text = ds.Tables[1].Rows[0]["CARLASTDATE"].ToString();
 
-                uxHouseAmt.Text = value2.Tables[1].Rows[0]["HOUSEFUND"].ToString();
-                uxHousedate.Text = value2.Tables[1].Rows[0]["HOUSELASTDATE"].ToString();
+                uxHouseAmt.Text = ds.Tables[1].Rows[0]["HOUSEFUND"].ToString();
+                uxHousedate.Text = ds.Tables[1].Rows[0]["HOUSELASTDATE"].ToString();
 
-                uxTravelAmt.Text = value2.Tables[1].Rows[0]["TRAVELFUND"].ToString();
-                uxTraveldate.Text = value2.Tables[1].Rows[0]["TRAVELLASTDATE"].ToString();
+                uxTravelAmt.Text = ds.Tables[1].Rows[0]["TRAVELFUND"].ToString();
+                uxTraveldate.Text = ds.Tables[1].Rows[0]["TRAVELLASTDATE"].ToString();
 
-                uxawardsrewardsAmt.Text = value2.Tables[1].Rows[0]["AWARDREWARD"].ToString();
-                uxawardsrewardsdate.Text = value2.Tables[1].Rows[0]["AWARDREWARDLASTDATE"].ToString();
+                uxawardsrewardsAmt.Text = ds.Tables[1].Rows[0]["AWARDREWARD"].ToString();
+                uxawardsrewardsdate.Text = ds.Tables[1].Rows[0]["AWARDREWARDLASTDATE"].ToString();
 
-                uxLvlAchivement.Text = value2.Tables[1].Rows[0]["LEVELACHIEVMENTFUND"].ToString();
-                uxLvlAchivementdate.Text = value2.Tables[1].Rows[0]["LEVELACHIEVMENTFUNDDATE"].ToString();
+                uxLvlAchivement.Text = ds.Tables[1].Rows[0]["LEVELACHIEVMENTFUND"].ToString();
+                uxLvlAchivementdate.Text = ds.Tables[1].Rows[0]["LEVELACHIEVMENTFUNDDATE"].ToString();
 
-                uxFranchieseproductAmt.Text = value2.Tables[1].Rows[0]["FRANCHASEE&PRODUCT"].ToString();
-                uxFranchieseproductdate.Text = value2.Tables[1].Rows[0]["FRANCHASEE&PRODUCTDATE"].ToString();
+                uxFranchieseproductAmt.Text = ds.Tables[1].Rows[0]["FRANCHASEE&PRODUCT"].ToString();
+                uxFranchieseproductdate.Text = ds.Tables[1].Rows[0]["FRANCHASEE&PRODUCTDATE"].ToString();
 
-                if (value2.Tables.Count > 0 && value2.Tables[0].Rows.Count > 0)
+                if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    rptIncomeList.DataSource = value2;
+                    rptIncomeList.DataSource = ds;
                     rptIncomeList.DataBind();
                 }
                 else
@@ -121,8 +121,8 @@ namespace RenneLin.User
                     { "@p_UserAccountId", AuthenticationHelper.CurrentUser().UserAccountId }
                 };
 
-                DataAccess value = new DataAccess();
-                DataSet details = value.ExecuteSP("pr_GetIncomeDetails", dictParam);
+                DataAccess dataAccess = new DataAccess();
+                DataSet details = dataAccess.ExecuteSP("pr_GetIncomeDetails", dictParam);
                 if (details.Tables.Count > 0 && details.Tables[0].Rows.Count > 0)
                 {
                     uxTotalEarnings.Text = Convert.ToDecimal(details.Tables[0].Rows[0]["TotalEarnings"]).ToString("0.00");

@@ -85,8 +85,7 @@ namespace RenneLin.User
                 }
                 else
                 {
-                    string eventTarget = Request["__EVENTTARGET"];
-                    string eventArgument = Request["__EVENTARGUMENT"];
+                    string eventTarget = Request[postEventSourceID];
                     if (eventTarget == "DOWNLOAD")
                     {
                         Download();

@@ -222,7 +222,6 @@ namespace RenneLin.User
             try
             {
                 var command = Request[postEventSourceID];
-                var argument = Request[postEventArgumentID];
                 if (e.CommandName == "SOLVED" || e.CommandName == "NOTSOLVED")
                 {
                     var id = Convert.ToInt32(e.CommandArgument);
@@ -239,8 +238,7 @@ namespace RenneLin.User
                     if (e.CommandName == "NOTSOLVED")
                     {
 
-                        string id2 = e.CommandArgument.ToString();
-                        uxhidden.Value = id2;
+                        uxhidden.Value = e.CommandArgument.ToString();
                         ScriptManager.RegisterStartupScript(this, this.GetType(), "popup", "openModal();", true);
 
 
@@ -275,7 +273,7 @@ namespace RenneLin.User
 
 
                 GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
-                var result = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
+                dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
 
                 if (status == "SOLVED")
                 {

@@ -120,7 +120,7 @@ namespace RenneLin.User
                         {"@p_Issue",txtIssue.Text.ToString()}
                     };
                     GARNEZOServices.DataAccess dataAccess = new GARNEZOServices.DataAccess();
-                    var response = dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
+                    dataAccess.ExecuteSP("pr_getSetCustomerDetails", items);
                     ShowMessage("success", "Your ticket has been raised. Our support team will contact you shortly.");
                     ComplaitnReqestGridBind();
                     uxclear_Click(null, null);

@@ -34,7 +34,6 @@ namespace RenneLin.User
                 else
                 {
                     var command = Request[postEventSourceID];
-                    var argument = Request[postEventArgumentID];
                     if (command == "DOWNLOAD")
                     {
 
@@ -73,7 +72,6 @@ namespace RenneLin.User
                 {
                     string statusClass = "";
                     string statusText = "";
-                    string remarksval = "";
                     if (row["Remarks"].ToString() == "REJECTED")
                     {
                         statusClass = "canceled";

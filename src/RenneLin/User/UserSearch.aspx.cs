@@ -83,7 +83,7 @@ namespace RenneLin.User
                     txtPincode.Text = ds.Tables[0].Rows[0]["Pincode"].ToString();
                     txtPincodelbl.InnerText = ds.Tables[0].Rows[0]["Pincode"].ToString();
 
-                    string pass = GARNEZOServices.PasswordHelper.decrypt(ds.Tables[0].Rows[0]["Password"].ToString().ToString());
+                    string pass = GARNEZOServices.PasswordHelper.decrypt(ds.Tables[0].Rows[0]["Password"].ToString());
                     txtPassword.Text = pass;
                     txtPasswordlbl.InnerText = pass;
 
@@ -188,7 +188,7 @@ namespace RenneLin.User
                         { "@p_CityId", uxCity.SelectedValue },
                         { "@p_Pincode", txtPincode.Text },
                         { "@p_UserId", uxuseraccountidhidden.Value },
-                        { "@p_Password", GARNEZOServices.PasswordHelper.encrypt(txtPassword.Text).ToString() },
+                        { "@p_Password", GARNEZOServices.PasswordHelper.encrypt(txtPassword.Text) },
                         { "@p_RefUserId", txtRefBy.Text },
                         { "@p_Updateby", GARNEZOServices.AuthenticationHelper.CurrentUser().UserAccountId.ToString() }
                     };

@@ -42,7 +42,6 @@ namespace RenneLin.User
                 else
                 {
                     string postEventSource = Request[postEventSourceID];
-                    string postEventArgument = Request[postEventArgumentID];
                     if (postEventSource == "DOWNLOAD")
                     {
                         Download();

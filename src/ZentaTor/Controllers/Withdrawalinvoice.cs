@@ -23,7 +23,6 @@ namespace ZentaTor.Controllers
             {
                 int id = Convert.ToInt32(context.Request.QueryString["id"]);
                 int status = Convert.ToInt32(context.Request.QueryString["status"]);
-                string remark = context.Request.QueryString["remark"];
                 var parameters = new Dictionary<string,object>
                 {
                     { "@p_Mode", "FORINVOICE" },
@@ -110,25 +109,6 @@ namespace ZentaTor.Controllers
                     {
                         if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                         {
-
-                            DataRow row = ds.Tables[0].Rows[0];
-
-                            decimal amount = Convert.ToDecimal(row["Amount"]);
-                            decimal serviceCharge = Convert.ToDecimal(row["SERVICECHARGE"]);
-                            decimal tds = Convert.ToDecimal(row["TDSCHARGE"]);
-                            string reqDate = row["RequestDate"].ToString();
-                            string respDate = row["ResponseDate"].ToString();
-
-                            string fullName = row["FULLNAME"].ToString();
-                            string email = row["Email"].ToString();
-                            string phoneNo = row["PhoneNo"].ToString();
-                            string address = row["ADDRESS"].ToString();
-                            string userId = row["UserId"].ToString();
-
-                            string rejectReason = row["CancelRemark"].ToString();
-                            decimal openingBalance = Convert.ToDecimal(row["OpeningBalance"]);
-                            decimal closingBalance = Convert.ToDecimal(row["ClosingBalance"]);
-
                             pdfStream = GenerateInvoicePDF(ds);
                             pdfStream.Position = 0;
                             Attachment attachment = new Attachment(pdfStream, "Invoice.pdf", "application/pdf");
