@@ -5,10 +5,10 @@ namespace RenneLin.GARNEZOServices
     [Serializable]
     public class UserDetails
     {
-        public UserDetails(int userId, string userIdm, string firstName, string lastName, string userId2, string phoneNo, DateTime registrationDate, string email, int userAccountId, string refBy, string role, bool isAccountActivationProcessDone)
+        public UserDetails(int referById, string userId, string firstName, string lastName, string userId2, string phoneNo, DateTime registrationDate, string email, int userAccountId, string refBy, string role, bool isAccountActivationProcessDone)
         {
-            ReferById = userId;
-            UserId = userIdm;
+            ReferById = referById;
+            UserId = userId;
             UserAccountId = userAccountId;
             Role = role;
         }

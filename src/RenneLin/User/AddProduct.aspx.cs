@@ -30,8 +30,8 @@ namespace RenneLin.User
             try
             {
                 DataAccess d = new DataAccess();
-                var Type = d.Execute("select PaymentScannerId, Name from tbl_PaymentScanner");
-                uxPaymentScanner.DataSource = Type.Tables[0];
+                var ds = d.Execute("select PaymentScannerId, Name from tbl_PaymentScanner");
+                uxPaymentScanner.DataSource = ds.Tables[0];
                 uxPaymentScanner.DataTextField = "Name";
                 uxPaymentScanner.DataValueField = "PaymentScannerId";
                 uxPaymentScanner.DataBind();

@@ -226,11 +226,11 @@ namespace RenneLin.User
                     if (ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                     {
                         int i = 0;
-                        foreach (DataRow dt in ds.Tables[0].Rows)
+                        foreach (DataRow row in ds.Tables[0].Rows)
                         {
                             string html = $@"
                             <div class=""courses-count"" style=""background-color: #5e24a0; color: white;"">
-                                {dt["Caption"]}
+                                {row["Caption"]}
                             </div>
                             <div class=""courses-count"" style=""background-color: #d5c3f0; color: #3c0a78;"">
                                 {ds.Tables[1].Rows[i]["Caption"]}
@@ -324,8 +324,8 @@ namespace RenneLin.User
 
                 if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
                 {
-                    Export e = new Export();
-                    e.ToExcel(ds.Tables[0], "DashBoard Overview Report");
+                    Export export = new Export();
+                    export.ToExcel(ds.Tables[0], "DashBoard Overview Report");
                 }
                 else
                 {

@@ -18,8 +18,8 @@ namespace RenneLin.User
             if (!IsPostBack)
             {
                 mvFranchise.ActiveViewIndex = 0;
-                BindFranchiseDropdown();
-                BindFranchiseDropdown1();
+                BindToFranchiseDropdown();
+                BindFromFranchiseDropdown();
                 BindProductDropdown();
             }
         }
@@ -96,7 +96,7 @@ namespace RenneLin.User
             }
         }
 
-        private void BindFranchiseDropdown()
+        private void BindToFranchiseDropdown()
         {
             string connString = System.Configuration.ConfigurationManager.ConnectionStrings["ConString"].ConnectionString;
             using (SqlConnection conn = new SqlConnection(connString))
@@ -133,7 +133,7 @@ namespace RenneLin.User
             }
         }
 
-        private void BindFranchiseDropdown1()
+        private void BindFromFranchiseDropdown()
         {
             string connString = System.Configuration.ConfigurationManager.ConnectionStrings["ConString"].ConnectionString;
             using (SqlConnection conn = new SqlConnection(connString))

@@ -42,13 +42,13 @@ namespace RenneLin.User
                     // The client posts a custom event source name with the KYCDetailId as the
                     // event argument; those names are matched literally below.
                     string EventSource = Request[postEventSourceID];
-                    string controlId = Request[postEventArgumentID];
+                    string kycDetailId = Request[postEventArgumentID];
                     if (EventSource == "DOWNLOAD")
                         Download();
                     if (EventSource == "ApproveKycRequest")
-                        ApproveKycRequest(controlId);
+                        ApproveKycRequest(kycDetailId);
                     if (EventSource == "RejectKycRequest")
-                        RejectKycRequest(controlId);
+                        RejectKycRequest(kycDetailId);
                 }
             }
             catch (Exception ex)

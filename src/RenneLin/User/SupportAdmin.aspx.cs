@@ -12,15 +12,15 @@ namespace RenneLin.User
         {
             if (!IsPostBack)
             {
-                DateTime s = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-                var firstDayofMonth = s.ToString("yyyy-MM-dd");
+                DateTime startOfMonth = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+                var firstDayofMonth = startOfMonth.ToString("yyyy-MM-dd");
 
                 FromDate.Text = firstDayofMonth;
                 ToDate.Text = DateTime.Now.ToString("yyyy-MM-dd");
                 ComplaitnReqestGridBind();
                 courseBind();
             }
-            else if (Request[postEventSourceID] == "REJECT") RejectKycRequest(uxhidden.Value); // the remark modal's submit
+            else if (Request[postEventSourceID] == "REJECT") RejectTicket(uxhidden.Value); // the remark modal's submit
         }
         protected void uxcriteria_SelectedIndexChanged(object sender, EventArgs e)
         {
@@ -232,7 +232,7 @@ namespace RenneLin.User
                     }
                     if (e.CommandName == "SOLVED")
                     {
-                        ApproveKycRequest(id.ToString());
+                        SolveTicket(id.ToString());
                     }
 
                     if (e.CommandName == "NOTSOLVED")
@@ -251,15 +251,15 @@ namespace RenneLin.User
                 ShowMessage("error", ex.Message.Replace("'", "\\'"));
             }
         }
-        private void RejectKycRequest(string id)
+        private void RejectTicket(string id)
         {
-            ProcessKycRequest("NOTSOLVED", id);
+            UpdateTicketStatus("NOTSOLVED", id);
         }
-        private void ApproveKycRequest(string id)
+        private void SolveTicket(string id)
         {
-            ProcessKycRequest("SOLVED", id);
+            UpdateTicketStatus("SOLVED", id);
         }
-        private void ProcessKycRequest(string status, string id)
+        private void UpdateTicketStatus(string status, string id)
         {
             try
             {

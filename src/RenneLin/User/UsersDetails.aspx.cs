@@ -364,8 +364,8 @@ namespace RenneLin.User
             ds = da.ExecuteSP("pr_UsersDetails", param);
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                Export x = new Export();
-                x.ToExcel(ds.Tables[0], "Registered User Details Report");
+                Export export = new Export();
+                export.ToExcel(ds.Tables[0], "Registered User Details Report");
             }
             else
             {

@@ -154,7 +154,7 @@ namespace RenneLin.User
                 {
                     // Get Status Label and Action Controls
                     System.Web.UI.WebControls.Label statusLabel = (System.Web.UI.WebControls.Label)e.Row.FindControl("Status");
-                    Control AcknowledgeDate = e.Row.FindControl("btnPrintVoucher");
+                    Control btnPrintVoucher = e.Row.FindControl("btnPrintVoucher");
 
                     if (statusLabel != null)
                     {
@@ -164,7 +164,7 @@ namespace RenneLin.User
                             case "COMPLETE":
                                 statusLabel.CssClass = "status-badge completed";
                                 statusLabel.Text = "Complete";
-                                AcknowledgeDate.Visible = true;
+                                btnPrintVoucher.Visible = true;
                                 break;
                             case "CANCEL":
                                 statusLabel.CssClass = "status-badge cancelled";

@@ -296,8 +296,8 @@ namespace RenneLin.User
 
             if (ds != null && ds.Tables.Count > 0 && ds.Tables[0].Rows.Count > 0)
             {
-                Export xp = new Export();
-                xp.ToExcel(ds.Tables[0], "Withdrawal Request");
+                Export export = new Export();
+                export.ToExcel(ds.Tables[0], "Withdrawal Request");
             }
             else
             {
