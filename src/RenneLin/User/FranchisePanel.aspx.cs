@@ -172,7 +172,8 @@ namespace RenneLin.User
             string connString = System.Configuration.ConfigurationManager.ConnectionStrings["ConString"].ConnectionString;
             using (SqlConnection conn = new SqlConnection(connString))
             {
-                string query = "select a.ProductId, b.ProductName, StockAvailable from tbl_FranchiseDetails a inner join tbl_Products b on a.ProductId = b.ProductID\r\n                         Where UserAccountId = @UserAccountId";
+                string query = @"select a.ProductId, b.ProductName, StockAvailable from tbl_FranchiseDetails a inner join tbl_Products b on a.ProductId = b.ProductID
+                         Where UserAccountId = @UserAccountId";
                 using (SqlCommand cmd = new SqlCommand(query, conn))
                 {
                     int currentFranchiseId = AuthenticationHelper.CurrentUser().UserAccountId; // Get Current Login's UserAccountId
@@ -299,7 +300,7 @@ namespace RenneLin.User
             // Success: Reload stock grid and popup
             BindGrid();
             ScriptManager.RegisterStartupScript(this, this.GetType(), "SuccessAlert",
-                "alert('✅ Purchase confirmed! Stock updated.'); document.getElementById('orderDetailsModal').style.display = 'none';\r\n    ", true);
+                "alert('✅ Purchase confirmed! Stock updated.'); document.getElementById('orderDetailsModal').style.display = 'none';", true);
         }
 
 
