@@ -10,7 +10,7 @@ namespace RenneLin.User
     {
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (!this.Page.IsPostBack)
             {
                 DetailsLoad();
                 RecentTransactions();
